@@ -184,8 +184,8 @@ namespace WELVAVEX.Contabilidad
                 TUpdate u = new TUpdate(_Transaccion.Conexion);
                 u.Table = "Interfaz_Auxiliares";
                 u.SetValue("Terminado", new TValue(1));
-                u.Where(new TField("Empresa"), OperadoresFiltros.TOpIgual, new TValue(Cols.Empresa));
-                u.Where(new TField("ID"), OperadoresFiltros.TOpIgual, new TValue(pIDAsiento));
+                u.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                u.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(pIDAsiento));
                 if (!u.Execute())
                 {
                     Metodos.Save_Msg(this, u.MSG_Error, "ActualizarEstadoAsiento");
@@ -212,7 +212,7 @@ namespace WELVAVEX.Contabilidad
                 TQuery Qry = new TQuery(_Transaccion.Conexion);
                 Qry.Selected(new TField("A", "ID"));
                 Qry.From(new TFrom("Empresas", "A", true));
-                Qry.Where(new TField("A", "ID"), OperadoresFiltros.TOpIgual, new TValue(Cols.Empresa));
+                Qry.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
                 if (Qry.Open())
                 {
                     if (Qry.RowCount > 0)
@@ -250,8 +250,8 @@ namespace WELVAVEX.Contabilidad
                 TQuery Qry = new TQuery(_Transaccion.Conexion);
                 Qry.Selected(new TField("A", "ID"));
                 Qry.From(new TFrom("tipo_asientos", "A", true));
-                Qry.Where(new TField("A", "Empresa"), OperadoresFiltros.TOpIgual, new TValue(Cols.Empresa));
-                Qry.Where(new TField("A", "ID"), OperadoresFiltros.TOpIgual, new TValue(Cols.Tipo));
+                Qry.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                Qry.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.Tipo));
                 if (Qry.Open())
                 {
                     if (Qry.RowCount > 0)
@@ -290,8 +290,8 @@ namespace WELVAVEX.Contabilidad
                 TQuery Qry = new TQuery(_Transaccion.Conexion);
                 Qry.Selected(new TField("A", "ID"));
                 Qry.From(new TFrom("catalogo_centro_Costo", "A", true));
-                Qry.Where(new TField("A", "Empresa"), OperadoresFiltros.TOpIgual, new TValue(Cols.Empresa));
-                Qry.Where(new TField("A", "ID"), OperadoresFiltros.TOpIgual, new TValue(pDet.CentroCosto));
+                Qry.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                Qry.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pDet.CentroCosto));
                 if (Qry.Open())
                 {
                     if (Qry.RowCount > 0)
@@ -330,8 +330,8 @@ namespace WELVAVEX.Contabilidad
                 TQuery Qry = new TQuery(_Transaccion.Conexion);
                 Qry.Selected(new TField("A", "ID"));
                 Qry.From(new TFrom("catalogo", "A", true));
-                Qry.Where(new TField("A", "Empresa"), OperadoresFiltros.TOpIgual, new TValue(Cols.Empresa));
-                Qry.Where(new TField("A", "ID"), OperadoresFiltros.TOpIgual, new TValue(pDet.Cuenta));
+                Qry.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                Qry.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pDet.Cuenta));
                 if (Qry.Open())
                 {
                     if (Qry.RowCount > 0)
@@ -371,7 +371,7 @@ namespace WELVAVEX.Contabilidad
             TQuery QrySql = new TQuery(_Transaccion.Conexion);
             QrySql.Selected(new TMax(new TField("A", "ID"), "Maximo"));
             QrySql.From(new TFrom("Interfaz_Auxiliares", "A", true));
-            QrySql.Where(new TField("A", "Empresa"), OperadoresFiltros.TOpIgual, new TValue(Cols.Empresa));
+            QrySql.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
             if (QrySql.Open())
             {
                 // MAX over no rows still yields one row with a null value, which is how a company

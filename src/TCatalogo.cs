@@ -47,7 +47,7 @@ namespace WELVAVEX.Contabilidad
                 selBal.Selected(new WELVAVEX.AccesoDatos.TField("A", "id"));
                 selBal.From(new WELVAVEX.AccesoDatos.TFrom("SubTipos_Cuentas", "A", true));
                 selBal.Where(new WELVAVEX.AccesoDatos.TField("A", "Empresa"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.Igual, new WELVAVEX.AccesoDatos.TValue(this.Cols.Empresa));
-                selBal.Where(new WELVAVEX.AccesoDatos.TField("A", "Tipo"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.Ocurre, new WELVAVEX.AccesoDatos.TConjunto("3,4,6,7,8"));
+                selBal.Where(new WELVAVEX.AccesoDatos.TField("A", "Tipo"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.In, new WELVAVEX.AccesoDatos.TConjunto("3,4,6,7,8"));
 
                 var upBuild = new WELVAVEX.AccesoDatos.TUpdate(this._Transaccion.Conexion);
                 upBuild.Table = "Catalogo";
@@ -55,7 +55,7 @@ namespace WELVAVEX.Contabilidad
                 upBuild.Where(new WELVAVEX.AccesoDatos.TField("Empresa"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.Igual, new WELVAVEX.AccesoDatos.TValue(this.Cols.Empresa));
                 // The null value with selBal makes the In filter take its set from the subquery
                 // instead of from a literal list.
-                upBuild.Where(new WELVAVEX.AccesoDatos.TField("Tipo"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.Ocurre, null, selBal);
+                upBuild.Where(new WELVAVEX.AccesoDatos.TField("Tipo"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.In, null, selBal);
                 if (!upBuild.Execute())
                 {
                     WELVAVEX.Mensajes.Metodos.Save_Msg(this, upBuild.MSG_Error, "ActualizaCuentasIngresosGastos");
@@ -200,11 +200,11 @@ namespace WELVAVEX.Contabilidad
                 selBuild.From(joinBuild);
 
                 selBuild.Where(new WELVAVEX.AccesoDatos.TField("A", "Empresa"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.Igual, new WELVAVEX.AccesoDatos.TValue(this.Cols.Empresa));
-                selBuild.Where(new WELVAVEX.AccesoDatos.TField("B", "Tipo"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.Ocurre, new WELVAVEX.AccesoDatos.TConjunto("3,4,6,7,8"));
+                selBuild.Where(new WELVAVEX.AccesoDatos.TField("B", "Tipo"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.In, new WELVAVEX.AccesoDatos.TConjunto("3,4,6,7,8"));
                 // The field with an empty alias passes the raw sum expression into the filter.
                 selBuild.Where(new WELVAVEX.AccesoDatos.TField("", "(Saldo_01+Saldo_02+Saldo_03+Saldo_04+Saldo_05+Saldo_06+Saldo_07+Saldo_08+Saldo_09+Saldo_10+Saldo_11+Saldo_12)"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.Diferente, new WELVAVEX.AccesoDatos.TValue(0));
 
-                selBuild.OrdenBy(new WELVAVEX.AccesoDatos.TField("A", "Cuenta"), WELVAVEX.AccesoDatos.TQuery.TipoOrden.asc);
+                selBuild.OrdenBy(new WELVAVEX.AccesoDatos.TField("A", "Cuenta"), WELVAVEX.AccesoDatos.TQuery.TipoOrden.Asc);
                 if (selBuild.Open())
                 {
                     if (selBuild.RowCount > 0)
@@ -1135,7 +1135,7 @@ namespace WELVAVEX.Contabilidad
                 var Valor = new WELVAVEX.AccesoDatos.TStoreProcedure(this._Transaccion.Conexion);
                 Valor.ResultData = true;
                 Valor.SpName = "PL_Consecutivo";
-                Valor.Param(new WELVAVEX.AccesoDatos.TValue(11111), WELVAVEX.AccesoDatos.TTipoParamSP.Input);
+                Valor.Param(new WELVAVEX.AccesoDatos.TValue(11111), WELVAVEX.AccesoDatos.TTipoParamSP.tpNinguno);
                 if (Valor.Execute())
                 {
                     // The result table is kept in _Data under the name Consecutivo. Its first

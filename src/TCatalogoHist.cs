@@ -57,10 +57,10 @@ namespace WELVAVEX.Contabilidad
                 sqlTable.SetValue("Fecha_Actualizacion", new TValue(Cols.Fecha_Actualizacion));
 
                 // Busco el registro a modificar
-                sqlTable.Where(new TField("Empresa"), OperadoresFiltros.FIgual, new TValue(Cols.Empresa));
-                sqlTable.Where(new TField("InicioPeriodo"), OperadoresFiltros.FIgual, new TValue(Cols.InicioPeriodo));
-                sqlTable.Where(new TField("FinPeriodo"), OperadoresFiltros.FIgual, new TValue(Cols.FinPeriodo));
-                sqlTable.Where(new TField("Cuenta"), OperadoresFiltros.FIgual, new TValue(Cols.Cuenta));
+                sqlTable.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                sqlTable.Where(new TField("InicioPeriodo"), OperadoresFiltros.Igual, new TValue(Cols.InicioPeriodo));
+                sqlTable.Where(new TField("FinPeriodo"), OperadoresFiltros.Igual, new TValue(Cols.FinPeriodo));
+                sqlTable.Where(new TField("Cuenta"), OperadoresFiltros.Igual, new TValue(Cols.Cuenta));
                 if (!sqlTable.Execute())
                 {
                     Metodos.Save_Msg(this, sqlTable.MSG_Error, "Modificar");
@@ -87,10 +87,10 @@ namespace WELVAVEX.Contabilidad
                 // Tabla a la que se le harán los cambios
                 TDelete sqlTable = new TDelete(this._Transaccion.Conexion);
                 sqlTable.Table = "Catalogo_Hist";
-                sqlTable.Where(new TField("Empresa"), OperadoresFiltros.FIgual, new TValue(Cols.Empresa));
-                sqlTable.Where(new TField("InicioPeriodo"), OperadoresFiltros.FIgual, new TValue(Cols.InicioPeriodo));
-                sqlTable.Where(new TField("FinPeriodo"), OperadoresFiltros.FIgual, new TValue(Cols.FinPeriodo));
-                sqlTable.Where(new TField("Cuenta"), OperadoresFiltros.FIgual, new TValue(Cols.Cuenta));
+                sqlTable.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                sqlTable.Where(new TField("InicioPeriodo"), OperadoresFiltros.Igual, new TValue(Cols.InicioPeriodo));
+                sqlTable.Where(new TField("FinPeriodo"), OperadoresFiltros.Igual, new TValue(Cols.FinPeriodo));
+                sqlTable.Where(new TField("Cuenta"), OperadoresFiltros.Igual, new TValue(Cols.Cuenta));
                 // Si la ejecución no es correcta, informo del error
                 if (!sqlTable.Execute())
                 {
@@ -137,10 +137,10 @@ namespace WELVAVEX.Contabilidad
                 sqlQuery.Selected(new TField("A", "Fecha_Actualizacion"));
                 sqlQuery.From(new TFrom("Catalogo_Hist", "A", true));
 
-                sqlQuery.Where(new TField("A", "Empresa"), OperadoresFiltros.FIgual, new TValue(Cols.Empresa));
-                sqlQuery.Where(new TField("A", "InicioPeriodo"), OperadoresFiltros.FIgual, new TValue(Cols.InicioPeriodo));
-                sqlQuery.Where(new TField("A", "FinPeriodo"), OperadoresFiltros.FIgual, new TValue(Cols.FinPeriodo));
-                sqlQuery.Where(new TField("A", "Cuenta"), OperadoresFiltros.FIgual, new TValue(Cols.Cuenta));
+                sqlQuery.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                sqlQuery.Where(new TField("A", "InicioPeriodo"), OperadoresFiltros.Igual, new TValue(Cols.InicioPeriodo));
+                sqlQuery.Where(new TField("A", "FinPeriodo"), OperadoresFiltros.Igual, new TValue(Cols.FinPeriodo));
+                sqlQuery.Where(new TField("A", "Cuenta"), OperadoresFiltros.Igual, new TValue(Cols.Cuenta));
                 if (sqlQuery.Open())
                 {
                     if (sqlQuery.RowCount > 0)
@@ -258,7 +258,7 @@ namespace WELVAVEX.Contabilidad
                 sqlSubQuery.From(new TFrom("Catalogo", "B", true));
                 // Only Empresa filters the source rows. Every account of that company is copied,
                 // whatever its balances are.
-                sqlSubQuery.Where(new TField("Empresa"), OperadoresFiltros.FIgual, new TValue(Cols.Empresa));
+                sqlSubQuery.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
 
 
 
@@ -336,13 +336,13 @@ namespace WELVAVEX.Contabilidad
                 // Empresa
                 if (pParam.Empresa > 0)
                 {
-                    sqlTable.Where(new TField("A", "Empresa"), OperadoresFiltros.FIgual, new TValue(pParam.Empresa));
+                    sqlTable.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
                 }
 
                 // Ctas
                 if (pParam.Cuenta != null && pParam.Cuenta != "")
                 {
-                    sqlTable.Where(new TField("A", "Cuenta"), OperadoresFiltros.FIgual, new TValue(pParam.Cuenta));
+                    sqlTable.Where(new TField("A", "Cuenta"), OperadoresFiltros.Igual, new TValue(pParam.Cuenta));
                 }
 
                 if (sqlTable.Open())

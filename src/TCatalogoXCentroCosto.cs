@@ -39,26 +39,26 @@ namespace WELVAVEX.Contabilidad
 				var query = new TQuery(_Transaccion.Conexion);
 				query.Selected(new TField("A", "ID"));
 				query.From(new TFrom("Catalogo", "A", true));
-				query.Where(new TField("A", "Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
+				query.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
 				// The outer query picks the IDs of this company's accounts whose Tipo is in the
 				// fixed set 3,4,6,7,8.
-				query.Where(new TField("A", "Tipo"), OperadoresFiltros._in, new TConjunto("3,4,6,7,8"));
+				query.Where(new TField("A", "Tipo"), OperadoresFiltros.In, new TConjunto("3,4,6,7,8"));
 
 				var subQuery = new TQuery(_Transaccion.Conexion);
 				subQuery.Selected(new TField("B", "ID"));
 				subQuery.From(new TFrom("Catalogo", "B", true));
-				subQuery.Where(new TField("B", "Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
+				subQuery.Where(new TField("B", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
 				// Here Tipo is compared against the IDs returned by the outer query, not against
 				// the type codes. A row qualifies when its Tipo equals one of those account IDs.
-				subQuery.Where(new TField("B", "Tipo"), OperadoresFiltros._in, null, query);
+				subQuery.Where(new TField("B", "Tipo"), OperadoresFiltros.In, null, query);
 
 				// Every cost-centre row of the matching accounts gets the same Saldo_00 from Cols.
 				// Only the company filter limits the rows, so Centro_Costo plays no part.
 				var update = new TUpdate(_Transaccion.Conexion);
 				update.Table = "Catalogo_x_Centro_Costo";
 				update.SetValue("Saldo_00", new TValue(Cols.Saldo_00));
-				update.Where(new TField("Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
-				update.Where(new TField("ID"), OperadoresFiltros._in, null, subQuery);
+				update.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+				update.Where(new TField("ID"), OperadoresFiltros.In, null, subQuery);
 
 				if (!update.Execute())
 				{
@@ -94,8 +94,8 @@ namespace WELVAVEX.Contabilidad
 				// under a comma-decimal culture it would become "1234,5" and break the statement.
 				// A negative amount gives "Saldo_00 + -50", which still subtracts.
 				update.SetValue("Saldo_00", new TField("", string.Format(CultureInfo.InvariantCulture, "Saldo_00 + {0}", Cols.Monto)));
-				update.Where(new TField("ID"), OperadoresFiltros._igual, new TValue(Cols.ID));
-				update.Where(new TField("Centro_Costo"), OperadoresFiltros._igual, new TValue(Cols.Centro_Costo));
+				update.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+				update.Where(new TField("Centro_Costo"), OperadoresFiltros.Igual, new TValue(Cols.Centro_Costo));
 
 				if (!update.Execute())
 				{
@@ -142,9 +142,9 @@ namespace WELVAVEX.Contabilidad
 				update.SetValue("Estado", new TValue(Cols.Estado));
 				update.SetValue("EsHijo", new TValue(Cols.EsHijo));
 				update.SetValue("Fecha_Actualizacion", new TGetDate());
-				update.Where(new TField("Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
-				update.Where(new TField("ID"), OperadoresFiltros._igual, new TValue(Cols.ID));
-				update.Where(new TField("Centro_Costo"), OperadoresFiltros._igual, new TValue(Cols.Centro_Costo));
+				update.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+				update.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+				update.Where(new TField("Centro_Costo"), OperadoresFiltros.Igual, new TValue(Cols.Centro_Costo));
 
 				if (!update.Execute())
 				{
@@ -194,7 +194,7 @@ namespace WELVAVEX.Contabilidad
 				update.SetValue("Saldo_11", new TValue(0));
 				update.SetValue("Saldo_12", new TValue(0));
 				update.SetValue("Fecha_Actualizacion", new TGetDate());
-				update.Where(new TField("Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
+				update.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
 
 				if (!update.Execute())
 				{
@@ -226,11 +226,11 @@ namespace WELVAVEX.Contabilidad
 				update.Table = "Catalogo_x_Centro_Costo";
 				update.SetValue("EsHijo", new TValue(Cols.EsHijo));
 				update.SetValue("Fecha_Actualizacion", new TGetDate());
-				update.Where(new TField("Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
-				update.Where(new TField("ID"), OperadoresFiltros._igual, new TValue(Cols.ID));
+				update.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+				update.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
 				// Only rows that currently hold the opposite flag are touched. Rows already at the
 				// target value keep their Fecha_Actualizacion.
-				update.Where(new TField("EsHijo"), OperadoresFiltros._igual, new TValue(!Cols.EsHijo));
+				update.Where(new TField("EsHijo"), OperadoresFiltros.Igual, new TValue(!Cols.EsHijo));
 
 				if (!update.Execute())
 				{
@@ -260,9 +260,9 @@ namespace WELVAVEX.Contabilidad
 
 				var delete = new TDelete(_Transaccion.Conexion);
 				delete.Table = "Catalogo_x_Centro_Costo";
-				delete.Where(new TField("Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
-				delete.Where(new TField("ID"), OperadoresFiltros._igual, new TValue(Cols.ID));
-				delete.Where(new TField("Centro_Costo"), OperadoresFiltros._igual, new TValue(Cols.Centro_Costo));
+				delete.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+				delete.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+				delete.Where(new TField("Centro_Costo"), OperadoresFiltros.Igual, new TValue(Cols.Centro_Costo));
 
 				if (!delete.Execute())
 				{
@@ -293,8 +293,8 @@ namespace WELVAVEX.Contabilidad
 
 				var delete = new TDelete(_Transaccion.Conexion);
 				delete.Table = "Catalogo_x_Centro_Costo";
-				delete.Where(new TField("Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
-				delete.Where(new TField("ID"), OperadoresFiltros._igual, new TValue(Cols.ID));
+				delete.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+				delete.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
 
 				if (!delete.Execute())
 				{
@@ -342,9 +342,9 @@ namespace WELVAVEX.Contabilidad
 				query.Selected(new TField("A", "EsHijo"));
 				query.Selected(new TField("A", "Fecha_Actualizacion"));
 				query.From(new TFrom("Catalogo_x_Centro_Costo", "A", true));
-				query.Where(new TField("A", "Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
-				query.Where(new TField("A", "ID"), OperadoresFiltros._igual, new TValue(Cols.ID));
-				query.Where(new TField("A", "Centro_Costo"), OperadoresFiltros._igual, new TValue(Cols.Centro_Costo));
+				query.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+				query.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+				query.Where(new TField("A", "Centro_Costo"), OperadoresFiltros.Igual, new TValue(Cols.Centro_Costo));
 
 				if (query.Open())
 				{
@@ -500,19 +500,19 @@ namespace WELVAVEX.Contabilidad
 				
 				if (pParam.Empresa > 0)
 				{
-					query.Where(new TField("A", "Empresa"), OperadoresFiltros._igual, new TValue(pParam.Empresa));
+					query.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
 				}
 				if (pParam.Id > 0)
 				{
-					query.Where(new TField("A", "ID"), OperadoresFiltros._igual, new TValue(pParam.Id));
+					query.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pParam.Id));
 				}
 				if (pParam.Centro_Costo > 0)
 				{
-					query.Where(new TField("A", "Centro_Costo"), OperadoresFiltros._igual, new TValue(pParam.Centro_Costo));
+					query.Where(new TField("A", "Centro_Costo"), OperadoresFiltros.Igual, new TValue(pParam.Centro_Costo));
 				}
 				if (pParam.EstadoDoc != null && pParam.EstadoDoc != "")
 				{
-					query.Where(new TField("A", "Estado"), OperadoresFiltros._igual, new TValue(pParam.EstadoDoc));
+					query.Where(new TField("A", "Estado"), OperadoresFiltros.Igual, new TValue(pParam.EstadoDoc));
 				}
 
 				// The rows end up in ColsList. Because each row passes through Record_Col, Cols is

@@ -42,7 +42,7 @@ namespace WELVAVEX.Contabilidad
                 // The server time is used so the audit stamp does not depend on the client's
                 // clock.
                 vSql.SetValue("Usuario_Fecha_Actualiza", new TGetDate());
-                vSql.Where(new TField("ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
+                vSql.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 if (!vSql.Execute())
                 {
                     Metodos.Save_Msg(this, vSql.MSG_Error, "Modificar");
@@ -68,7 +68,7 @@ namespace WELVAVEX.Contabilidad
                 Boolean lRes = true;
                 TDelete vSql = new TDelete(_Transaccion.Conexion);
                 vSql.Table = "Catalogo_Centro_Costo";
-                vSql.Where(new TField("ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
+                vSql.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 if (!vSql.Execute())
                 {
                     Metodos.Save_Msg(this, vSql.MSG_Error, "Eliminar");
@@ -95,7 +95,7 @@ namespace WELVAVEX.Contabilidad
                 Boolean lRes = true;
                 TDelete vSql = new TDelete(_Transaccion.Conexion);
                 vSql.Table = "Catalogo_Centro_Costo";
-                vSql.Where(new TField("Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
+                vSql.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
                 if (!vSql.Execute())
                 {
                     Metodos.Save_Msg(this, vSql.MSG_Error, "Eliminar");
@@ -135,8 +135,8 @@ namespace WELVAVEX.Contabilidad
                 // so callers can tell catalogue-only rows by that value.
                 vSql.Selected(new TValue("-1", "Estado_CXCC"));
                 vSql.From(new TFrom("Catalogo_Centro_Costo", "A", true));
-                vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
-                vSql.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
+                vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                vSql.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 if (vSql.Open())
                 {
                     // Clear runs only when rows come back. On a miss or an error, the previously
@@ -191,8 +191,8 @@ namespace WELVAVEX.Contabilidad
                 vSql.Selected(new TField("A", "Usuario_Fecha_Actualiza"));
                 vSql.Selected(new TValue("-1", "Estado_CXCC"));
                 vSql.From(new TFrom("Catalogo_Centro_Costo", "A", true));
-                vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
-                vSql.Where(new TField("A", "Centro_Costo"), OperadoresFiltros.igual, new TValue(Cols.Centro_Costo));
+                vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                vSql.Where(new TField("A", "Centro_Costo"), OperadoresFiltros.Igual, new TValue(Cols.Centro_Costo));
                 if (vSql.Open())
                 {
                     if (vSql.RowCount > 0)
@@ -233,9 +233,9 @@ namespace WELVAVEX.Contabilidad
                 // This is a left join from the link table. A link row whose cost centre has no
                 // catalogue row still comes back, with B columns null. Record_Col then fails on
                 // Field<int> for those nulls, and the catch turns it into a false return.
-                TJoin vJoin = new TJoin(TTipoJoin.Izquierdo, "Catalogo_Centro_Costo", "B");
-                vJoin.Where(new TField("B", "Empresa"), OperadoresFiltros.igual, new TField("A", "Empresa"));
-                vJoin.Where(new TField("B", "ID"), OperadoresFiltros.igual, new TField("A", "Centro_Costo"));
+                TJoin vJoin = new TJoin(TTipoJoin.LeftJoin, "Catalogo_Centro_Costo", "B");
+                vJoin.Where(new TField("B", "Empresa"), OperadoresFiltros.Igual, new TField("A", "Empresa"));
+                vJoin.Where(new TField("B", "ID"), OperadoresFiltros.Igual, new TField("A", "Centro_Costo"));
 
                 TQuery vSql = new TQuery(_Transaccion.Conexion);
                 vSql.Selected(new TField("B", "Empresa"));
@@ -251,13 +251,13 @@ namespace WELVAVEX.Contabilidad
                 vSql.Selected(new TField("A", "Estado", "Estado_CXCC"));
                 vSql.From(new TFrom("Catalogo_x_Centro_Costo", "A", true));
                 vSql.From(vJoin);
-                vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
+                vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
                 // Cols.Cuenta goes against A.ID and Cols.ID against A.centro_costo. Both must be
                 // set before calling, along with Cols.Empresa.
-                vSql.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(Cols.Cuenta));
-                vSql.Where(new TField("A", "centro_costo"), OperadoresFiltros.igual, new TValue(Cols.ID));
-                vSql.Where(new TField("A", "Estado"), OperadoresFiltros.igual, new TValue(1));
-                vSql.Where(new TField("A", "EsHijo"), OperadoresFiltros.igual, new TValue(1));
+                vSql.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.Cuenta));
+                vSql.Where(new TField("A", "centro_costo"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+                vSql.Where(new TField("A", "Estado"), OperadoresFiltros.Igual, new TValue(1));
+                vSql.Where(new TField("A", "EsHijo"), OperadoresFiltros.Igual, new TValue(1));
                 if (vSql.Open())
                 {
                     if (vSql.RowCount > 0)
@@ -345,27 +345,27 @@ namespace WELVAVEX.Contabilidad
                 // across all companies.
                 if (pParam.Empresa > 0)
                 {
-                    vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(pParam.Empresa));
+                    vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
                 }
                 if (pParam.Id > 0)
                 {
-                    vSql.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(pParam.Id));
+                    vSql.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pParam.Id));
                 }
                 // Here -1 means no filter, unlike Empresa and Id, where zero or less means no
                 // filter. Zero or an empty value still filters on Centro_Costo.
                 if (pParam.Centro_Costo != -1)
                 {
-                    vSql.Where(new TField("A", "Centro_Costo"), OperadoresFiltros.igual, new TValue(pParam.Centro_Costo));
+                    vSql.Where(new TField("A", "Centro_Costo"), OperadoresFiltros.Igual, new TValue(pParam.Centro_Costo));
                 }
                 // Nombre is matched for exact equality, not as a pattern.
                 if (pParam.Nombre != null && pParam.Nombre != "")
                 {
-                    vSql.Where(new TField("A", "Nombre"), OperadoresFiltros.igual, new TValue(pParam.Nombre));
+                    vSql.Where(new TField("A", "Nombre"), OperadoresFiltros.Igual, new TValue(pParam.Nombre));
                 }
                 // Estado 0 is a real filter value, so only negative values skip the filter.
                 if (pParam.Estado > -1)
                 {
-                    vSql.Where(new TField("A", "Estado"), OperadoresFiltros.igual, new TValue(pParam.Estado));
+                    vSql.Where(new TField("A", "Estado"), OperadoresFiltros.Igual, new TValue(pParam.Estado));
                 }
                 if (vSql.Open())
                 {
@@ -405,9 +405,9 @@ namespace WELVAVEX.Contabilidad
             {
                 List<TRegCentroCosto> vList = new List<TRegCentroCosto>();
                 TQuery vSql = new TQuery(_Transaccion.Conexion);
-                TJoin vJoin = new TJoin(TTipoJoin.Izquierdo, "Catalogo_Centro_Costo", "B");
-                vJoin.Where(new TField("B", "Empresa"), OperadoresFiltros.igual, new TField("A", "Empresa"));
-                vJoin.Where(new TField("B", "ID"), OperadoresFiltros.igual, new TField("A", "Centro_Costo"));
+                TJoin vJoin = new TJoin(TTipoJoin.LeftJoin, "Catalogo_Centro_Costo", "B");
+                vJoin.Where(new TField("B", "Empresa"), OperadoresFiltros.Igual, new TField("A", "Empresa"));
+                vJoin.Where(new TField("B", "ID"), OperadoresFiltros.Igual, new TField("A", "Centro_Costo"));
                 // When Exporta is set, this reads the plain catalogue filtered by Dimension_ID and
                 // ignores Id. Otherwise it reads the account link table, keeping only rows with
                 // Estado = 1 and EsHijo = 1, and takes catalogue data from the left join. In both
@@ -426,10 +426,10 @@ namespace WELVAVEX.Contabilidad
                     vSql.Selected(new TField("A", "Estado", "Estado_CXCC"));
                     vSql.From(new TFrom("Catalogo_x_Centro_Costo", "A", true));
                     vSql.From(vJoin);
-                    vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(pParam.Empresa));
-                    vSql.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(pParam.Id));
-                    vSql.Where(new TField("A", "Estado"), OperadoresFiltros.igual, new TValue(1));
-                    vSql.Where(new TField("A", "EsHijo"), OperadoresFiltros.igual, new TValue(1));
+                    vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
+                    vSql.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pParam.Id));
+                    vSql.Where(new TField("A", "Estado"), OperadoresFiltros.Igual, new TValue(1));
+                    vSql.Where(new TField("A", "EsHijo"), OperadoresFiltros.Igual, new TValue(1));
                     vSql.OrdenBy(new TField("A", "Centro_Costo"), TipoOrden.Asc);
                 } else
                 {
@@ -445,8 +445,8 @@ namespace WELVAVEX.Contabilidad
                     vSql.Selected(new TField("A", "Usuario_Fecha_Actualiza"));
                     vSql.Selected(new TValue("-1", "Estado_CXCC"));
                     vSql.From(new TFrom("Catalogo_Centro_Costo", "A", true));
-                    vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(pParam.Empresa));
-                    vSql.Where(new TField("A", "Dimension_ID"), OperadoresFiltros.igual, new TValue(pParam.Dimension));
+                    vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
+                    vSql.Where(new TField("A", "Dimension_ID"), OperadoresFiltros.Igual, new TValue(pParam.Dimension));
                     vSql.OrdenBy(new TField("A", "Centro_Costo"), TipoOrden.Asc);
                 }
                 if (vSql.Open())
@@ -507,7 +507,7 @@ namespace WELVAVEX.Contabilidad
                 vSql.Selected(new TField("A", "Fecha_Actualizacion", "Usuario_Fecha_Actualiza"));
                 vSql.Selected(new TCast(new TField("A", "Estado"), TypeField.Varchar, "Estado_CXCC"));
                 vSql.From(new TFrom("Catalogo_x_Centro_Costo", "A", true));
-                vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(pParam.Empresa));
+                vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
                 vSql.OrdenBy(new TField("A", "Centro_Costo"), TipoOrden.Asc);
                 
                 if (vSql.Open())
@@ -564,8 +564,8 @@ namespace WELVAVEX.Contabilidad
                 vSql.Selected(new TField("A", "Usuario_Fecha_Actualiza"));
                 vSql.Selected(new TValue("-1", "Estado_CXCC"));
                 vSql.From(new TFrom("Catalogo_Centro_Costo", "A", true));
-                vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(pEmpresa));
-                vSql.Where(new TField("A", "Centro_Costo"), OperadoresFiltros.igual, new TValue(pCentroCosto));
+                vSql.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pEmpresa));
+                vSql.Where(new TField("A", "Centro_Costo"), OperadoresFiltros.Igual, new TValue(pCentroCosto));
                 if (vSql.Open())
                 {
                     if (vSql.RowCount > 0)

@@ -49,7 +49,7 @@ namespace WELVAVEX.Contabilidad
                 // The audit timestamp comes from TGetDate rather than from Cols, so any value in
                 // Cols.Usuario_Fecha_Actualiza is ignored here.
                 vUpdate.SetValue("Usuario_Fecha_Actualiza", new TGetDate());
-                vUpdate.Where(new TField("ID"), OperadoresFiltros.Equal, new TValue(Cols.ID));
+                vUpdate.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 // A failed Execute is logged under "Modificar" and its message copied to MsgError.
                 // Any exception is caught below and reported the same way, so this method always
                 // returns a bool.
@@ -81,7 +81,7 @@ namespace WELVAVEX.Contabilidad
 
                 TDelete vDelete = new TDelete(_Transaccion.Conexion);
                 vDelete.Table = "Centros_Costos";
-                vDelete.Where(new TField("ID"), OperadoresFiltros.Equal, new TValue(Cols.ID));
+                vDelete.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 if (!vDelete.Execute())
                 {
                     Metodos.Save_Msg(this, vDelete.MSG_Error, "Eliminar");
@@ -120,7 +120,7 @@ namespace WELVAVEX.Contabilidad
                 vQuery.Selected(new TField("A", "Usuario_Modifica"));
                 vQuery.Selected(new TField("A", "Usuario_Fecha_Actualiza"));
                 vQuery.From(new TFrom("Centros_Costos", "A", true));
-                vQuery.Where(new TField("A", "ID"), OperadoresFiltros.Equal, new TValue(Cols.ID));
+                vQuery.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 //abrir el acceso a datos
                 if (vQuery.Open())
                 {
@@ -225,20 +225,20 @@ namespace WELVAVEX.Contabilidad
                 vQuery.From(new TFrom("Centros_Costos", "A", true));
                 if (pParam.Id > 0)
                 {
-                    vQuery.Where(new TField("A", "ID"), OperadoresFiltros.Equal, new TValue(pParam.Id));
+                    vQuery.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pParam.Id));
                 }
                 if (pParam.Empresa > 0)
                 {
-                    vQuery.Where(new TField("A", "Empresa"), OperadoresFiltros.Equal, new TValue(pParam.Empresa));
+                    vQuery.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
                 }
                 if (pParam.NumeroInt > 0)
                 {
-                    vQuery.Where(new TField("A", "Numero"), OperadoresFiltros.Equal, new TValue(pParam.NumeroInt));
+                    vQuery.Where(new TField("A", "Numero"), OperadoresFiltros.Igual, new TValue(pParam.NumeroInt));
                 }
                 // Nombre is compared with Equal, so only exact names match.
                 if (pParam.Nombre != null && pParam.Nombre != "")
                 {
-                    vQuery.Where(new TField("A", "Nombre"), OperadoresFiltros.Equal, new TValue(pParam.Nombre));
+                    vQuery.Where(new TField("A", "Nombre"), OperadoresFiltros.Igual, new TValue(pParam.Nombre));
                 }
                 //abrir el acceso a datos
                 if (vQuery.Open())

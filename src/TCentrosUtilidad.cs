@@ -45,7 +45,7 @@ namespace WELVAVEX.Contabilidad
                 // The audit timestamp comes from TGetDate, and the value held in Cols for this
                 // column is not used.
                 vUpdate.SetValue("Usuario_Fecha_Actualiza", new TGetDate());
-                vUpdate.Where(new TField("ID"), OperadoresFiltros.Equal, new TValue(Cols.ID));
+                vUpdate.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 // Both Execute failures and exceptions end in a log entry under "Modificar",
                 // MsgError set, and a return of false.
                 if (!vUpdate.Execute())
@@ -76,7 +76,7 @@ namespace WELVAVEX.Contabilidad
 
                 TDelete vDelete = new TDelete(_Transaccion.Conexion);
                 vDelete.Table = "Centros_Utilidad";
-                vDelete.Where(new TField("ID"), OperadoresFiltros.Equal, new TValue(Cols.ID));
+                vDelete.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 if (!vDelete.Execute())
                 {
                     Metodos.Save_Msg(this, vDelete.MSG_Error, "Eliminar");
@@ -115,7 +115,7 @@ namespace WELVAVEX.Contabilidad
                 vQuery.Selected(new TField("A", "Usuario_Modifica"));
                 vQuery.Selected(new TField("A", "Usuario_Fecha_Actualiza"));
                 vQuery.From(new TFrom("Centros_Utilidad", "A", true));
-                vQuery.Where(new TField("A", "ID"), OperadoresFiltros.Equal, new TValue(Cols.ID));
+                vQuery.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 //abrir el acceso a datos
                 if (vQuery.Open())
                 {
@@ -216,15 +216,15 @@ namespace WELVAVEX.Contabilidad
                 vQuery.From(new TFrom("Centros_Utilidad", "A", true));
                 if (pParam.Id > 0)
                 {
-                    vQuery.Where(new TField("A", "ID"), OperadoresFiltros.Equal, new TValue(pParam.Id));
+                    vQuery.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pParam.Id));
                 }
                 if (pParam.Empresa > 0)
                 {
-                    vQuery.Where(new TField("A", "Empresa"), OperadoresFiltros.Equal, new TValue(pParam.Empresa));
+                    vQuery.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
                 }
                 if (pParam.NumeroInt > 0)
                 {
-                    vQuery.Where(new TField("A", "Numero"), OperadoresFiltros.Equal, new TValue(pParam.NumeroInt));
+                    vQuery.Where(new TField("A", "Numero"), OperadoresFiltros.Igual, new TValue(pParam.NumeroInt));
                 }
                 //abrir el acceso a datos
                 if (vQuery.Open())

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using LD.AccesoTablas;
-using LD.Mensajes;
+using WELVAVEX.AccesoTablas;
+using WELVAVEX.Mensajes;
 
 namespace WELVAVEX.Contabilidad
 {
@@ -196,7 +196,7 @@ namespace WELVAVEX.Contabilidad
             lxsQueryTable.From(lxsJoin);
             lxsQueryTable.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
             // Only subtypes whose Tipo is in this set are carried into the closing.
-            lxsQueryTable.Where(new TField("B", "Tipo"), OperadoresFiltros.Incluido, new TConjunto("3,4,6,7,8"));
+            lxsQueryTable.Where(new TField("B", "Tipo"), OperadoresFiltros.In, new TConjunto("3,4,6,7,8"));
             // Accounts whose twelve balances add to exactly zero are skipped, so they get no
             // closing row.
             lxsQueryTable.Where(new TField("", "(Saldo_01+Saldo_02+Saldo_03+Saldo_04+Saldo_05+Saldo_06+Saldo_07+Saldo_08+Saldo_09+Saldo_10+Saldo_11+Saldo_12)"), OperadoresFiltros.Diferente, new TValue(0));

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using LD.AccesoTablas;
-using LD.Mensajes;
+using WELVAVEX.AccesoTablas;
+using WELVAVEX.Mensajes;
 
 namespace WELVAVEX.Contabilidad
 {

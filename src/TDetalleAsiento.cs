@@ -42,10 +42,10 @@ namespace WELVAVEX.Contabilidad
 
                 // Left joins keep detail lines whose account or cost centre has no catalog row;
                 // the joined text columns then come back null.
-                TJoin C_Cuentas = new TJoin(TTipoJoin.Left, "Catalogo", "B");
+                TJoin C_Cuentas = new TJoin(TTipoJoin.LeftJoin, "Catalogo", "B");
                 C_Cuentas.Where(new TField("B", "ID"), OperadoresFiltros.Igual, new TField("A", "Cuenta"));
 
-                TJoin C_Costo = new TJoin(TTipoJoin.Left, "Catalogo_Centro_Costo", "C");
+                TJoin C_Costo = new TJoin(TTipoJoin.LeftJoin, "Catalogo_Centro_Costo", "C");
                 C_Costo.Where(new TField("C", "Id"), OperadoresFiltros.Igual, new TField("A", "Centro_Costo"));
 
 

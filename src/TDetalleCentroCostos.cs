@@ -47,8 +47,8 @@ namespace WELVAVEX.Contabilidad
                 TUpdate _Sentencia = new TUpdate(this._Transaccion.Conexion);
                 _Sentencia.Table = "Detalle_CentroCostos";
                 _Sentencia.SetValue("Fecha_Actualizacion", new TValue(Cols.Fecha_Actualizacion));
-                _Sentencia.Where(new TField("Centro"), OperadoresFiltros.fiIgual, new TValue(Cols.Centro));
-                _Sentencia.Where(new TField("Cuenta"), OperadoresFiltros.fiIgual, new TValue(Cols.Cuenta));
+                _Sentencia.Where(new TField("Centro"), OperadoresFiltros.Igual, new TValue(Cols.Centro));
+                _Sentencia.Where(new TField("Cuenta"), OperadoresFiltros.Igual, new TValue(Cols.Cuenta));
                 // Execute reporting false is logged and turned into a false result so the caller
                 // can check MsgError.
                 if (!_Sentencia.Execute())
@@ -78,8 +78,8 @@ namespace WELVAVEX.Contabilidad
                 var _Result = true;
                 TDelete _Sentencia = new TDelete(this._Transaccion.Conexion);
                 _Sentencia.Table = "Detalle_CentroCostos";
-                _Sentencia.Where(new TField("Centro"), OperadoresFiltros.fiIgual, new TValue(Cols.Centro));
-                _Sentencia.Where(new TField("Cuenta"), OperadoresFiltros.fiIgual, new TValue(Cols.Cuenta));                
+                _Sentencia.Where(new TField("Centro"), OperadoresFiltros.Igual, new TValue(Cols.Centro));
+                _Sentencia.Where(new TField("Cuenta"), OperadoresFiltros.Igual, new TValue(Cols.Cuenta));                
                 if (!_Sentencia.Execute())
                 {
                     Metodos.Save_Msg(this, _Sentencia.MSG_Error, "Eliminar");
@@ -110,8 +110,8 @@ namespace WELVAVEX.Contabilidad
                 _Consulta.Selected(new TField("A", "Cuenta"));                
                 _Consulta.Selected(new TField("A", "Fecha_Actualizacion"));
                 _Consulta.From(new TFrom("Detalle_CentroCostos", "A", true));
-                _Consulta.Where(new TField("A", "Centro"), OperadoresFiltros.fiIgual, new TValue(Cols.Centro));
-                _Consulta.Where(new TField("A", "Cuenta"), OperadoresFiltros.fiIgual, new TValue(Cols.Cuenta));
+                _Consulta.Where(new TField("A", "Centro"), OperadoresFiltros.Igual, new TValue(Cols.Centro));
+                _Consulta.Where(new TField("A", "Cuenta"), OperadoresFiltros.Igual, new TValue(Cols.Cuenta));
 
 
                 if (_Consulta.Open())
@@ -196,12 +196,12 @@ namespace WELVAVEX.Contabilidad
                 _Consulta.From(new TFrom("Detalle_CentroCostos", "A", true));
                 if (pParam.Centro_Costo > 0)
                 {
-                    _Consulta.Where(new TField("A", "Centro"), OperadoresFiltros.fiIgual, new TValue(pParam.Centro_Costo));
+                    _Consulta.Where(new TField("A", "Centro"), OperadoresFiltros.Igual, new TValue(pParam.Centro_Costo));
                 }
 
                 if (pParam.CtaContable > 0)
                 {
-                    _Consulta.Where(new TField("A", "Cuenta"), OperadoresFiltros.fiIgual, new TValue(pParam.CtaContable));
+                    _Consulta.Where(new TField("A", "Cuenta"), OperadoresFiltros.Igual, new TValue(pParam.CtaContable));
                 }
 
                 if (_Consulta.Open())

@@ -48,9 +48,9 @@ namespace WELVAVEX.Contabilidad
                 _Sentencia.SetValue("Fecha_Actualizacion", new TValue(Cols.Fecha_Actualizacion));
                 // All three conditions are needed. With fewer of them, every row sharing the
                 // remaining fields would be changed.
-                _Sentencia.Where(new TField("Centro"), OperadoresFiltros.fiIgual, new TValue(Cols.Centro));
-                _Sentencia.Where(new TField("TipoRef"), OperadoresFiltros.fiIgual, new TValue(Cols.TipoRef));
-                _Sentencia.Where(new TField("Referencia"), OperadoresFiltros.fiIgual, new TValue(Cols.Referencia));
+                _Sentencia.Where(new TField("Centro"), OperadoresFiltros.Igual, new TValue(Cols.Centro));
+                _Sentencia.Where(new TField("TipoRef"), OperadoresFiltros.Igual, new TValue(Cols.TipoRef));
+                _Sentencia.Where(new TField("Referencia"), OperadoresFiltros.Igual, new TValue(Cols.Referencia));
                 if (!_Sentencia.Execute())
                 {
                     Metodos.Save_Msg(this, _Sentencia.MSG_Error, "Modificar");
@@ -77,9 +77,9 @@ namespace WELVAVEX.Contabilidad
                 var _Result = true;
                 TDelete _Sentencia = new TDelete(this._Transaccion.Conexion);
                 _Sentencia.Table = "Detalle_CentroUtilidad";
-                _Sentencia.Where(new TField("Centro"), OperadoresFiltros.fiIgual, new TValue(Cols.Centro));
-                _Sentencia.Where(new TField("TipoRef"), OperadoresFiltros.fiIgual, new TValue(Cols.TipoRef));
-                _Sentencia.Where(new TField("Referencia"), OperadoresFiltros.fiIgual, new TValue(Cols.Referencia));
+                _Sentencia.Where(new TField("Centro"), OperadoresFiltros.Igual, new TValue(Cols.Centro));
+                _Sentencia.Where(new TField("TipoRef"), OperadoresFiltros.Igual, new TValue(Cols.TipoRef));
+                _Sentencia.Where(new TField("Referencia"), OperadoresFiltros.Igual, new TValue(Cols.Referencia));
                 if (!_Sentencia.Execute())
                 {
                     Metodos.Save_Msg(this, _Sentencia.MSG_Error, "Eliminar");
@@ -112,9 +112,9 @@ namespace WELVAVEX.Contabilidad
                 _Consulta.Selected(new TField("A", "Porcentaje"));
                 _Consulta.Selected(new TField("A", "Fecha_Actualizacion"));
                 _Consulta.From(new TFrom("Detalle_CentroUtilidad", "A", true));
-                _Consulta.Where(new TField("A", "Centro"), OperadoresFiltros.fiIgual, new TValue(Cols.Centro));
-                _Consulta.Where(new TField("A", "TipoRef"), OperadoresFiltros.fiIgual, new TValue(Cols.TipoRef));
-                _Consulta.Where(new TField("A", "Referencia"), OperadoresFiltros.fiIgual, new TValue(Cols.Referencia));
+                _Consulta.Where(new TField("A", "Centro"), OperadoresFiltros.Igual, new TValue(Cols.Centro));
+                _Consulta.Where(new TField("A", "TipoRef"), OperadoresFiltros.Igual, new TValue(Cols.TipoRef));
+                _Consulta.Where(new TField("A", "Referencia"), OperadoresFiltros.Igual, new TValue(Cols.Referencia));
 
 
                 if (_Consulta.Open())
@@ -201,13 +201,13 @@ namespace WELVAVEX.Contabilidad
                 _Consulta.From(new TFrom("Detalle_CentroUtilidad", "A", true));
                 if (pParam.Centro_Costo > 0)
                 {
-                    _Consulta.Where(new TField("A", "Centro"), OperadoresFiltros.fiIgual, new TValue(pParam.Centro_Costo));
+                    _Consulta.Where(new TField("A", "Centro"), OperadoresFiltros.Igual, new TValue(pParam.Centro_Costo));
                 }
 
                 // pParam.intTipo filters TipoRef.
                 if (pParam.intTipo > 0)
                 {
-                    _Consulta.Where(new TField("A", "TipoRef"), OperadoresFiltros.fiIgual, new TValue(pParam.intTipo));
+                    _Consulta.Where(new TField("A", "TipoRef"), OperadoresFiltros.Igual, new TValue(pParam.intTipo));
                 }
 
                 if (_Consulta.Open())

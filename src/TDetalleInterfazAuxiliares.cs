@@ -43,9 +43,9 @@ namespace WELVAVEX.Contabilidad
                 query.SetValue("TipoDoc", new TValue(Cols.TipoDoc));
                 // All three key filters are needed. Dropping Linea would overwrite every line that
                 // shares the same Empresa and ID.
-                query.Where(new TField("Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
-                query.Where(new TField("ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
-                query.Where(new TField("Linea"), OperadoresFiltros.igual, new TValue(Cols.Linea));
+                query.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                query.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+                query.Where(new TField("Linea"), OperadoresFiltros.Igual, new TValue(Cols.Linea));
 
                 if (!query.Execute())
                 {
@@ -74,9 +74,9 @@ namespace WELVAVEX.Contabilidad
                 bool SW_Error = true;
                 TDelete query = new TDelete(_Transaccion.Conexion);
                 query.Table = "Detalle_Interfaz_Auxiliares";
-                query.Where(new TField("Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
-                query.Where(new TField("ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
-                query.Where(new TField("Linea"), OperadoresFiltros.igual, new TValue(Cols.Linea));
+                query.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                query.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+                query.Where(new TField("Linea"), OperadoresFiltros.Igual, new TValue(Cols.Linea));
 
                 if (!query.Execute())
                 {
@@ -118,9 +118,9 @@ namespace WELVAVEX.Contabilidad
                 query.Selected(new TField("A", "Centro_Costo"));
                 query.Selected(new TField("A", "TipoDoc"));
                 query.From(new TFrom("Detalle_Interfaz_Auxiliares", "A"));
-                query.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
-                query.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
-                query.Where(new TField("A", "Linea"), OperadoresFiltros.igual, new TValue(Cols.Linea));
+                query.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                query.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+                query.Where(new TField("A", "Linea"), OperadoresFiltros.Igual, new TValue(Cols.Linea));
                 
                 if (query.Open())
                 {
@@ -207,13 +207,13 @@ namespace WELVAVEX.Contabilidad
                 // A non-positive Monto is multiplied by -1, so every stored amount ends up zero or
                 // positive. For example, -150.00 is stored as 150.00.
                 TCase query_monto = new TCase(new TField("", ""), new TField("A", "Monto"), "Monto");
-                query_monto.AddWhen(new TField("A", "Monto"), OperadoresFiltros.menorqueigual, new TValue(0), new TField("", "Monto *-1 ", "Monto"));
+                query_monto.AddWhen(new TField("A", "Monto"), OperadoresFiltros.MenorIgual, new TValue(0), new TField("", "Monto *-1 ", "Monto"));
 
                 // The Credito flag is bit-inverted in the same condition as the amount flip, so
                 // the sign moves into the debit/credit side. For example, -150.00 with Credito 0
                 // becomes 150.00 with Credito 1.
                 TCase query_Credito = new TCase(new TField("", ""), new TField("A", "Credito"), "Credito");
-                query_Credito.AddWhen(new TField("A", "Monto"), OperadoresFiltros.menorqueigual, new TValue(0), new TField("", "~Credito", "Credito"));
+                query_Credito.AddWhen(new TField("A", "Monto"), OperadoresFiltros.MenorIgual, new TValue(0), new TField("", "~Credito", "Credito"));
 
                 TQuery query_plantilla = new TQuery(_Transaccion.Conexion);
                 query_plantilla.Selected(new TField("A", "Empresa"));
@@ -233,14 +233,14 @@ namespace WELVAVEX.Contabilidad
                 query_plantilla.Selected(new TField("A", "Centro_Costo"));
                 query_plantilla.Selected(new TValue(0, "TipoDoc"));
                 query_plantilla.From(new TFrom("Pl_AsientoDeta", "A"));
-                query_plantilla.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(pParam.Empresa));
-                query_plantilla.Where(new TField("A", "TipoPlanilla"), OperadoresFiltros.igual, new TValue(pParam.TipoPlanilla));
-                query_plantilla.Where(new TField("A", "NumNomina"), OperadoresFiltros.igual, new TValue(pParam.NumNomina));
-                query_plantilla.Where(new TField("A", "Mes"), OperadoresFiltros.igual, new TValue(pParam.Mes));
-                query_plantilla.Where(new TField("A", "Ano"), OperadoresFiltros.igual, new TValue(pParam.Anno));
+                query_plantilla.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
+                query_plantilla.Where(new TField("A", "TipoPlanilla"), OperadoresFiltros.Igual, new TValue(pParam.TipoPlanilla));
+                query_plantilla.Where(new TField("A", "NumNomina"), OperadoresFiltros.Igual, new TValue(pParam.NumNomina));
+                query_plantilla.Where(new TField("A", "Mes"), OperadoresFiltros.Igual, new TValue(pParam.Mes));
+                query_plantilla.Where(new TField("A", "Ano"), OperadoresFiltros.Igual, new TValue(pParam.Anno));
                 // Zero amounts are excluded. As a result, the "<= 0" branches above act only on
                 // negative amounts.
-                query_plantilla.Where(new TField("A", "Monto"), OperadoresFiltros.diferente, new TValue(0));
+                query_plantilla.Where(new TField("A", "Monto"), OperadoresFiltros.Diferente, new TValue(0));
 
                 TInsert queryDetalle = new TInsert(_Transaccion.Conexion);
                 queryDetalle.Table = "Detalle_Interfaz_Auxiliares";
@@ -304,27 +304,27 @@ namespace WELVAVEX.Contabilidad
 
                 if(pParam.Empresa>0)
                 {
-                    query.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(pParam.Empresa));
+                    query.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
                 }
                 if (pParam.Id > 0)
                 {
-                    query.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(pParam.Id));
+                    query.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pParam.Id));
                 }
                 if (pParam.CtaContable > 0)
                 {
-                    query.Where(new TField("A", "Cuenta"), OperadoresFiltros.igual, new TValue(pParam.CtaContable));
+                    query.Where(new TField("A", "Cuenta"), OperadoresFiltros.Igual, new TValue(pParam.CtaContable));
                 }
                 if((pParam.Descripcion!=null) && pParam.Descripcion != "")
                 {
-                    query.Where(new TField("A", "Descripcion"), OperadoresFiltros.igual, new TValue(pParam.Descripcion));
+                    query.Where(new TField("A", "Descripcion"), OperadoresFiltros.Igual, new TValue(pParam.Descripcion));
                 }
                 if(pParam.Centro_Costo>0)
                 {
-                    query.Where(new TField("A", "Centro_Costo"), OperadoresFiltros.igual, new TValue(pParam.Centro_Costo));
+                    query.Where(new TField("A", "Centro_Costo"), OperadoresFiltros.Igual, new TValue(pParam.Centro_Costo));
                 }
                 if(pParam.TipoDoc>0)
                 {
-                    query.Where(new TField("A", "TipoDoc"), OperadoresFiltros.igual, new TValue(pParam.TipoDoc));
+                    query.Where(new TField("A", "TipoDoc"), OperadoresFiltros.Igual, new TValue(pParam.TipoDoc));
                 }
 
                 if (query.Open())

@@ -44,7 +44,7 @@ namespace WELVAVEX.Contabilidad
                 query.Selected(new TField("A", "Fecha_Actualizacion"));
                 query.Selected(new TField("A", "Centro_Costo"));
                 query.From(new TFrom("Detalle_plantillas", "A"));
-                query.Where(new TField("A", "Plantilla"), OperadoresFiltros.igual, new TValue(Cols.Plantilla));
+                query.Where(new TField("A", "Plantilla"), OperadoresFiltros.Igual, new TValue(Cols.Plantilla));
 
                 if (query.Open())
                 {
@@ -124,7 +124,7 @@ namespace WELVAVEX.Contabilidad
                 bool SW_Error = true;
                 TDelete query = new TDelete(_Transaccion.Conexion);
                 query.Table = "Detalle_Plantillas";
-                query.Where(new TField("Plantilla"), OperadoresFiltros.igual, new TValue(Cols.Plantilla));
+                query.Where(new TField("Plantilla"), OperadoresFiltros.Igual, new TValue(Cols.Plantilla));
 
 
                 if (!query.Execute())
@@ -156,10 +156,10 @@ namespace WELVAVEX.Contabilidad
                 TQuery query = new TQuery(_Transaccion.Conexion);
 
                 TJoin cta_contable = new TJoin(TTipoJoin.LeftJoin, "Catalogo", "B");
-                cta_contable.Where(new TField("B", "ID"), OperadoresFiltros.igual, new TField("A", "Cuenta"));
+                cta_contable.Where(new TField("B", "ID"), OperadoresFiltros.Igual, new TField("A", "Cuenta"));
 
                 TJoin centro_costo = new TJoin(TTipoJoin.LeftJoin, "Catalogo_Centro_Costo", "C");
-                centro_costo.Where(new TField("C", "Id"), OperadoresFiltros.igual, new TField("A", "Centro_Costo")); 
+                centro_costo.Where(new TField("C", "Id"), OperadoresFiltros.Igual, new TField("A", "Centro_Costo")); 
 
                 query.Selected(new TField("A", "Linea"));
                 query.Selected(new TField("A", "Plantilla"));
@@ -177,7 +177,7 @@ namespace WELVAVEX.Contabilidad
                 query.From(new TFrom("Detalle_Plantillas", "A"));
                 query.From(cta_contable);
                 query.From(centro_costo);                
-                query.Where(new TField("A", "Plantilla"), OperadoresFiltros.igual, new TValue(pPlantilla));
+                query.Where(new TField("A", "Plantilla"), OperadoresFiltros.Igual, new TValue(pPlantilla));
 
                 if (query.Open())
                 {

@@ -121,7 +121,7 @@ namespace WELVAVEX.Contabilidad
                 // Every column listed above is overwritten on the row whose ID matches, so Cols
                 // must be fully loaded first. Any field left unset would overwrite the stored
                 // value with its default.
-                oData.Where(new TField("ID"), OperadoresFiltros.IGUAL, new TValue(Cols.ID));
+                oData.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
 
                 if (oData.Execute() == false)
                 {
@@ -153,9 +153,9 @@ namespace WELVAVEX.Contabilidad
                 // row.
                 oData.SetValue("FechaAct", new TValue(string.Format("{0:yyyyMMdd}", Cols.FechaAct)));
 
-                oData.Where(new TField("ID"), OperadoresFiltros.IGUAL, new TValue(Cols.ID));
-                oData.Where(new TField("Empresa"), OperadoresFiltros.IGUAL, new TValue(Cols.Empresa));
-                oData.Where(new TField("Recurrencia"), OperadoresFiltros.IGUAL, new TValue(true));
+                oData.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+                oData.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                oData.Where(new TField("Recurrencia"), OperadoresFiltros.Igual, new TValue(true));
 
                 if (oData.Execute() == false)
                 {
@@ -201,11 +201,11 @@ namespace WELVAVEX.Contabilidad
                 // every template is returned.
                 if (pParam.Empresa > 0)
                 {
-                    oResult.Where(new TField("A", "Empresa"), OperadoresFiltros.IGUAL, new TValue(pParam.Empresa));
+                    oResult.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
                 }
                 if (pParam.intTipo > 0)
                 {
-                    oResult.Where(new TField("A", "Tipo_Asiento"), OperadoresFiltros.IGUAL, new TValue(pParam.intTipo));
+                    oResult.Where(new TField("A", "Tipo_Asiento"), OperadoresFiltros.Igual, new TValue(pParam.intTipo));
                 }
                 if ((pParam.Nombre != null) && pParam.Nombre.Length > 0)
                 {
@@ -273,17 +273,17 @@ namespace WELVAVEX.Contabilidad
                 oResult.Selected(new TField("A", "FechaAct"));
 
                 oResult.From(new TFrom("Enca_Plantillas", "A", true));
-                oResult.Where(new TField("A", "Empresa"), OperadoresFiltros.IGUAL, new TValue(pEmpresa));
+                oResult.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pEmpresa));
                 // Besides checking pFecha against the template's own range, the template's
                 // last-used date must itself lie inside FechaIni..FechaFin. A template whose
                 // FechaAct is NULL fails these two comparisons and is left out.
-                oResult.Where(new TField("A", "FechaIni"), OperadoresFiltros.MENOR_IGUAL, new TField("A", "FechaAct"));
-                oResult.Where(new TField("A", "FechaFin"), OperadoresFiltros.MAYOR_IGUAL, new TField("A", "FechaAct"));
+                oResult.Where(new TField("A", "FechaIni"), OperadoresFiltros.MenorIgual, new TField("A", "FechaAct"));
+                oResult.Where(new TField("A", "FechaFin"), OperadoresFiltros.MayorIgual, new TField("A", "FechaAct"));
                 // The dates are compared as yyyyMMdd strings. For example, 15 March 2024 is sent
                 // as "20240315", so both ends of the range are inclusive of pFecha.
-                oResult.Where(new TField("A", "FechaIni"), OperadoresFiltros.MENOR_IGUAL, new TValue(string.Format("{0:yyyyMMdd}", pFecha)));
-                oResult.Where(new TField("A", "FechaFin"), OperadoresFiltros.MAYOR_IGUAL, new TValue(string.Format("{0:yyyyMMdd}", pFecha)));
-                oResult.Where(new TField("A", "Recurrencia"), OperadoresFiltros.IGUAL, new TValue(true));
+                oResult.Where(new TField("A", "FechaIni"), OperadoresFiltros.MenorIgual, new TValue(string.Format("{0:yyyyMMdd}", pFecha)));
+                oResult.Where(new TField("A", "FechaFin"), OperadoresFiltros.MayorIgual, new TValue(string.Format("{0:yyyyMMdd}", pFecha)));
+                oResult.Where(new TField("A", "Recurrencia"), OperadoresFiltros.Igual, new TValue(true));
                 
                 if (oResult.Open())
                 {
@@ -337,7 +337,7 @@ namespace WELVAVEX.Contabilidad
                 oResult.From(new TFrom("Enca_Plantillas", "A", true));
                 // Looks up the template by Cols.ID alone, without a company filter, and loads the
                 // first row found into Cols.
-                oResult.Where(new TField("A", "ID"), OperadoresFiltros.IGUAL, new TValue(Cols.ID));
+                oResult.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 if (oResult.Open())
                 {
                     if (oResult.RowCount > 0)
@@ -402,7 +402,7 @@ namespace WELVAVEX.Contabilidad
 
                 oData.Table = "Enca_Plantillas";
 
-                oData.Where(new TField("ID"), OperadoresFiltros.IGUAL, new TValue(Cols.ID));
+                oData.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 
                 if (oData.Execute() == false)
                 {

@@ -64,7 +64,7 @@ namespace WELVAVEX.Contabilidad
                 TQuery _SentenciaAux = new TQuery(this._Transaccion.Conexion);
                 _SentenciaAux.Selected(new TField("A", "Id"));
                 _SentenciaAux.From(new TFrom("Encabezado_Asiento", "A", true));
-                _SentenciaAux.Where(new TField("A", "Id"), OperadoresFiltros.fiIn, new TConjunto(pListaAsientos));
+                _SentenciaAux.Where(new TField("A", "Id"), OperadoresFiltros.In, new TConjunto(pListaAsientos));
 
                 var _Result = true;
                 TInsert _Insert = new TInsert(this._Transaccion.Conexion);
@@ -105,24 +105,24 @@ namespace WELVAVEX.Contabilidad
 
                 if (pParam.Empresa > 0)
                 {
-                    _SentenciaAux.Where(new TField("A", "Empresa"), OperadoresFiltros.fiIgual , new TValue(pParam.Empresa));
+                    _SentenciaAux.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual , new TValue(pParam.Empresa));
                 }
 
                 if (pParam.Estado > 0)
                 {
-                    _SentenciaAux.Where(new TField("A", "Estado"), OperadoresFiltros.fiIgual, new TValue(pParam.Estado));
+                    _SentenciaAux.Where(new TField("A", "Estado"), OperadoresFiltros.Igual, new TValue(pParam.Estado));
                 }
 
                 // Dates on or before 1900-01-01 count as unset. The date is sent as a yyyyMMdd
                 // string, for example 2024-03-05 becomes "20240305".
                 if (pParam.Fecha > new DateTime(1900, 1, 1))
                 {
-                    _SentenciaAux.Where(new TField("A", "Fecha"), OperadoresFiltros.fiIgual, new TValue(String.Format("{0:yyyyMMdd}", pParam.Fecha)));
+                    _SentenciaAux.Where(new TField("A", "Fecha"), OperadoresFiltros.Igual, new TValue(String.Format("{0:yyyyMMdd}", pParam.Fecha)));
                 }
 
                 if (pParam.intTipo > 0)
                 {
-                    _SentenciaAux.Where(new TField("A", "Tipo"), OperadoresFiltros.fiIgual, new TValue(pParam.intTipo));
+                    _SentenciaAux.Where(new TField("A", "Tipo"), OperadoresFiltros.Igual, new TValue(pParam.intTipo));
                 }
 
                 // The number range is applied only when both ends are positive, and then
@@ -130,8 +130,8 @@ namespace WELVAVEX.Contabilidad
                 // numbers 10 through 20.
                 if (pParam.NumeroInt > 0 && pParam.NumeroHastaInt > 0)
                 {
-                    _SentenciaAux.Where(new TValue(pParam.NumeroInt), OperadoresFiltros.fiMenorIgual, new TField("A", "Numero"));
-                    _SentenciaAux.Where(new TValue(pParam.NumeroHastaInt), OperadoresFiltros.fiMayorIgual, new TField("A", "Numero"));
+                    _SentenciaAux.Where(new TValue(pParam.NumeroInt), OperadoresFiltros.MenorIgual, new TField("A", "Numero"));
+                    _SentenciaAux.Where(new TValue(pParam.NumeroHastaInt), OperadoresFiltros.MayorIgual, new TField("A", "Numero"));
                 }
 
 
@@ -199,12 +199,12 @@ namespace WELVAVEX.Contabilidad
                 _QueryExec.From(new TFrom("Encabezado_Asiento_Mayoriza", "A", true));
                 if (pParam.Id > 0)
                 {
-                    _QueryExec.Where(new TField("A", "Id"), OperadoresFiltros.fiIgual, new TValue(pParam.Id));
+                    _QueryExec.Where(new TField("A", "Id"), OperadoresFiltros.Igual, new TValue(pParam.Id));
                 }
 
                 if (pParam.Fecha > new DateTime(1900, 1, 1))
                 {                    
-                    _QueryExec.Where(new TField("A", "Fecha"), OperadoresFiltros.fiIgual, new TValue(String.Format("{0:yyyyMMdd}", pParam.Fecha)));
+                    _QueryExec.Where(new TField("A", "Fecha"), OperadoresFiltros.Igual, new TValue(String.Format("{0:yyyyMMdd}", pParam.Fecha)));
                 }
 
                 if (_QueryExec.Open())

@@ -47,8 +47,8 @@ namespace WELVAVEX.Contabilidad
                 TUpdate _update = new TUpdate(_Transaccion.Conexion);
                 _update.Table = "Modulos_Concilia";
                 _update.SetValue("Modulo_Despliegue", new TValue(Cols.Modulo_Despliegue));
-                _update.Where(new TField("Modulo_Nombre"), OperadoresFiltros._igual, new TValue(Cols.Modulo_Nombre));
-                _update.Where(new TField("Modulo_Constante"), OperadoresFiltros._igual, new TValue(Cols.Modulo_Constante));
+                _update.Where(new TField("Modulo_Nombre"), OperadoresFiltros.Igual, new TValue(Cols.Modulo_Nombre));
+                _update.Where(new TField("Modulo_Constante"), OperadoresFiltros.Igual, new TValue(Cols.Modulo_Constante));
                 if (!_update.Execute())
                 {
                     Metodos.Save_Msg(this, _update.MSG_Error, "Modificar");
@@ -75,8 +75,8 @@ namespace WELVAVEX.Contabilidad
                 bool _isOk = true;
                 TDelete _delete = new TDelete(_Transaccion.Conexion);
                 _delete.Table = "Modulos_Concilia";
-                _delete.Where(new TField("Modulo_Nombre"), OperadoresFiltros._igual, new TValue(Cols.Modulo_Nombre));
-                _delete.Where(new TField("Modulo_Constante"), OperadoresFiltros._igual, new TValue(Cols.Modulo_Constante));
+                _delete.Where(new TField("Modulo_Nombre"), OperadoresFiltros.Igual, new TValue(Cols.Modulo_Nombre));
+                _delete.Where(new TField("Modulo_Constante"), OperadoresFiltros.Igual, new TValue(Cols.Modulo_Constante));
                 if (!_delete.Execute())
                 {
                     Metodos.Save_Msg(this, _delete.MSG_Error, "Eliminar");
@@ -107,8 +107,8 @@ namespace WELVAVEX.Contabilidad
                 _Query.Selected(new TField("A", "Modulo_Constante"));
                 _Query.Selected(new TField("A", "Modulo_Despliegue"));
                 _Query.From(new TFrom("Modulos_Concilia", "A",true));
-                _Query.Where(new TField("A", "Modulo_Nombre"), OperadoresFiltros._igual, new TValue(Cols.Modulo_Nombre));
-                _Query.Where(new TField("A", "Modulo_Constante"), OperadoresFiltros._igual, new TValue(Cols.Modulo_Constante));
+                _Query.Where(new TField("A", "Modulo_Nombre"), OperadoresFiltros.Igual, new TValue(Cols.Modulo_Nombre));
+                _Query.Where(new TField("A", "Modulo_Constante"), OperadoresFiltros.Igual, new TValue(Cols.Modulo_Constante));
                 if (_Query.Open())
                 {
                     if (_Query.RowCount > 0)
@@ -197,13 +197,13 @@ namespace WELVAVEX.Contabilidad
                 _Query.From(new TFrom("Modulos_Concilia", "A", true));
                 if ((pParam.Nombre != null) && (pParam.Nombre != ""))
                 {
-                    _Query.Where(new TField("A", "Modulo_Nombre"), OperadoresFiltros._igual, new TValue(pParam.Nombre));
+                    _Query.Where(new TField("A", "Modulo_Nombre"), OperadoresFiltros.Igual, new TValue(pParam.Nombre));
                 }
                 // Zero and negatives mean "no filter", so a module whose constant is 0 cannot be
                 // selected on its own here.
                 if (pParam.NumeroInt > 0)
                 {
-                    _Query.Where(new TField("A", "Modulo_Constante"), OperadoresFiltros._igual, new TValue(pParam.NumeroInt));
+                    _Query.Where(new TField("A", "Modulo_Constante"), OperadoresFiltros.Igual, new TValue(pParam.NumeroInt));
                 }
                 if (_Query.Open())
                 {

@@ -56,8 +56,8 @@ namespace WELVAVEX.Contabilidad
                 _update.SetValue("Usuario_Fecha_Actualiza", new TGetDate());
                 _update.SetValue("Rep_AsientoDiario", new TValue(Cols.Rep_AsientoDiario));
                 _update.SetValue("Rep_EstadoResult", new TValue(Cols.Rep_EstadoResult));
-                _update.Where(new TField("Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
-                _update.Where(new TField("TipoAsiento"), OperadoresFiltros._igual, new TValue(Cols.TipoAsiento));
+                _update.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                _update.Where(new TField("TipoAsiento"), OperadoresFiltros.Igual, new TValue(Cols.TipoAsiento));
                 if (!_update.Execute())
                 {
                     Metodos.Save_Msg(this, _update.MSG_Error, "Modificar");
@@ -84,8 +84,8 @@ namespace WELVAVEX.Contabilidad
                 bool _isOk = true;
                 TDelete _delete = new TDelete(_Transaccion.Conexion);
                 _delete.Table = "Parametros";
-                _delete.Where(new TField("Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
-                _delete.Where(new TField("TipoAsiento"), OperadoresFiltros._igual, new TValue(Cols.TipoAsiento));
+                _delete.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                _delete.Where(new TField("TipoAsiento"), OperadoresFiltros.Igual, new TValue(Cols.TipoAsiento));
                 if (!_delete.Execute())
                 {
                     Metodos.Save_Msg(this, _delete.MSG_Error, "Eliminar");
@@ -127,11 +127,11 @@ namespace WELVAVEX.Contabilidad
                 _Query.Selected(new TField("A", "Rep_AsientoDiario"));
                 _Query.Selected(new TField("A", "Rep_EstadoResult"));
                 _Query.From(new TFrom("Parametros", "A",true));
-                _Query.Where(new TField("A", "Empresa"), OperadoresFiltros._igual, new TValue(Cols.Empresa));
+                _Query.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
                 // A TipoAsiento of zero or below means "any entry type" for this lookup.
                 if (Cols.TipoAsiento > 0)
                 {
-                    _Query.Where(new TField("A", "TipoAsiento"), OperadoresFiltros._igual, new TValue(Cols.TipoAsiento));
+                    _Query.Where(new TField("A", "TipoAsiento"), OperadoresFiltros.Igual, new TValue(Cols.TipoAsiento));
                 }
                 if (_Query.Open())
                 {
@@ -239,11 +239,11 @@ namespace WELVAVEX.Contabilidad
                 _Query.From(new TFrom("Parametros", "A", true));
                 if (pParam.Empresa > 0)
                 {
-                    _Query.Where(new TField("A", "Empresa"), OperadoresFiltros._igual, new TValue(pParam.Empresa));
+                    _Query.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
                 }
                 if (pParam.TipoDoc > 0)
                 {
-                    _Query.Where(new TField("A", "TipoAsiento"), OperadoresFiltros._igual, new TValue(pParam.TipoDoc));
+                    _Query.Where(new TField("A", "TipoAsiento"), OperadoresFiltros.Igual, new TValue(pParam.TipoDoc));
                 }
                 if (_Query.Open())
                 {

@@ -60,7 +60,7 @@ namespace WELVAVEX.Contabilidad
                 sqlComm.SetValue("Usuario_Fecha_Actualiza", new TGetDate());
                 // The update is filtered by ID only, unlike ListKeyEmpresa. A record can therefore
                 // be moved to another company by changing Cols.Empresa.
-                sqlComm.Where(new TField("ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
+                sqlComm.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 if (!sqlComm.Execute())
                 {
                     Metodos.Save_Msg(this, sqlComm.MSG_Error, "Modificar");
@@ -88,7 +88,7 @@ namespace WELVAVEX.Contabilidad
                 // Deletes by ID alone; Cols.Empresa plays no part in the filter.
                 TDelete sqlComm = new(_Transaccion.Conexion);
                 sqlComm.Table = "SubTipos_Cuentas";
-                sqlComm.Where(new TField("ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
+                sqlComm.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 if (!sqlComm.Execute())
                 {
                     Metodos.Save_Msg(this, sqlComm.MSG_Error, "Eliminar");
@@ -125,7 +125,7 @@ namespace WELVAVEX.Contabilidad
                 sqlComm.Selected(new TField("A", "Usuario_Modifica"));
                 sqlComm.Selected(new TField("A", "Usuario_Fecha_Actualiza"));
                 sqlComm.From(new TFrom("SubTipos_Cuentas", "A", true));
-                sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
+                sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 if (sqlComm.Open())
                 {
                     if (sqlComm.RowCount > 0)
@@ -185,8 +185,8 @@ namespace WELVAVEX.Contabilidad
                 sqlComm.From(new TFrom("SubTipos_Cuentas", "A", true));
                 // Same as ListKey but also requires Empresa to match, so an ID belonging to
                 // another company counts as not found.
-                sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
-                sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
+                sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+                sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
                 if (sqlComm.Open())
                 {
                     if (sqlComm.RowCount > 0)
@@ -284,23 +284,23 @@ namespace WELVAVEX.Contabilidad
                 // returned.
                 if (pParam.Id > 0)
                 {
-                    sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(pParam.Id));
+                    sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pParam.Id));
                 }
                 // The test reads pParam.intTipo but the value filtered on is pParam.Tipo, so the
                 // two must be set together.
                 if (pParam.intTipo > 0)
                 {
-                    sqlComm.Where(new TField("A", "Tipo"), OperadoresFiltros.igual, new TValue(pParam.Tipo));
+                    sqlComm.Where(new TField("A", "Tipo"), OperadoresFiltros.Igual, new TValue(pParam.Tipo));
                 }
                 if (pParam.Empresa > 0)
                 {
-                    sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(pParam.Empresa));
+                    sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
                 }
                 // The single & evaluates both sides. A null Nombre still gives false because null
                 // != "" is true, and true & false is false.
                 if (pParam.Nombre != null & pParam.Nombre != "")
                 {
-                    sqlComm.Where(new TField("A", "Nombre"), OperadoresFiltros.igual, new TValue(pParam.Nombre));
+                    sqlComm.Where(new TField("A", "Nombre"), OperadoresFiltros.Igual, new TValue(pParam.Nombre));
                 }
                 if (sqlComm.Open())
                 {

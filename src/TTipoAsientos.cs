@@ -53,8 +53,8 @@ namespace WELVAVEX.Contabilidad
                 sqlComm.SetValue("Fecha_Actualizacion", new TValue(Cols.Fecha_Actualizacion));
                 sqlComm.SetValue("Usuario_Modifica", new TValue(Cols.Usuario_Modifica));
                 sqlComm.SetValue("Usuario_Fecha_Actualiza", new TGetDate());
-                sqlComm.Where(new TField("ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
-                sqlComm.Where(new TField("Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
+                sqlComm.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+                sqlComm.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
                 if (!sqlComm.Execute())
                 {
                     Metodos.Save_Msg(this, sqlComm.MSG_Error, "Modificar");
@@ -81,10 +81,10 @@ namespace WELVAVEX.Contabilidad
                 bool Result = true;
                 TDelete sqlComm = new(_Transaccion.Conexion);
                 sqlComm.Table = "Tipo_Asientos";
-                sqlComm.Where(new TField("ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
+                sqlComm.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 // The delete matches ID and Empresa together; a wrong Empresa deletes nothing, and
                 // that is not reported as a failure by this check.
-                sqlComm.Where(new TField("Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
+                sqlComm.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
                 if (!sqlComm.Execute())
                 {
                     Metodos.Save_Msg(this, sqlComm.MSG_Error, "Eliminar");
@@ -120,8 +120,8 @@ namespace WELVAVEX.Contabilidad
                 sqlComm.Selected(new TField("A", "Usuario_Modifica"));
                 sqlComm.Selected(new TField("A", "Usuario_Fecha_Actualiza"));
                 sqlComm.From(new TFrom("Tipo_Asientos", "A", true));
-                sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(Cols.ID));
-                sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(Cols.Empresa));
+                sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
+                sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
                 if (sqlComm.Open())
                 {
                     if (sqlComm.RowCount > 0)
@@ -215,14 +215,14 @@ namespace WELVAVEX.Contabilidad
                 sqlComm.From(new TFrom("Tipo_Asientos", "A", true));
                 if (pParam.Id > 0)
                 {
-                    sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.igual, new TValue(pParam.Id));
+                    sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pParam.Id));
                 }
                 if (pParam.Empresa > 0)
                 {
-                    sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(pParam.Empresa));
+                    sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
                 }
                 // The rows are sorted by Nombre, so ColsList comes out in name order.
-                sqlComm.OrdenBy("A", "Nombre", TipoOrden.Ascendente);
+                sqlComm.OrdenBy("A", "Nombre", TipoOrden.Asc);
                 if (sqlComm.Open())
                 {
                     if (sqlComm.RowCount > 0)
@@ -308,7 +308,7 @@ namespace WELVAVEX.Contabilidad
                 sqlComm.SpName = "PL_Consecutivo";
                 // Unlike the subtypes version, this call passes a fixed input parameter to
                 // PL_Consecutivo. The two calls must match what the procedure expects.
-                sqlComm.Param(new TValue(11111), TTipoParamSP.entrada);
+                sqlComm.Param(new TValue(11111), TTipoParamSP.tpNinguno);
                 if (sqlComm.Execute())
                 {
 

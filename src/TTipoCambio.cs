@@ -55,7 +55,7 @@ namespace WELVAVEX.Contabilidad
 
                 if (pParam.Moneda > 0)
                 {
-                    sqlComm.Where(new TField("A", "Moneda"), OperadoresFiltros.igual, new TValue(pParam.Moneda));
+                    sqlComm.Where(new TField("A", "Moneda"), OperadoresFiltros.Igual, new TValue(pParam.Moneda));
                 }
                 //Si el parámetro viene vacío no entra
                 if (Result && pParam.Fecha > new DateTime(1900, 1, 1))
@@ -67,7 +67,7 @@ namespace WELVAVEX.Contabilidad
                          /*Añadimos el campo a filtrar y la función de conversión*/
                          new TConvertToString(new TField("A", "Fecha"), "112", ""),
                          /*tipo de comparación*/
-                         OperadoresFiltros.igual,
+                         OperadoresFiltros.Igual,
                          /*param*/
                          new TValue(pParam.Fecha));
                 }
@@ -94,12 +94,12 @@ namespace WELVAVEX.Contabilidad
                         sqlComm.Selected(new TField("A", "Venta"));
                         sqlComm.Selected(new TField("A", "Fecha_Actualizacion"));
                         sqlComm.From(new TFrom("Tipo_Cambios", "A", true));
-                        sqlComm.OrdenBy("A", "Fecha", TipoOrden.Descendente);
+                        sqlComm.OrdenBy("A", "Fecha", TipoOrden.Desc);
                         // The Moneda filter is rebuilt because Clear removed it; without it the
                         // fallback could return another currency's rate.
                         if (pParam.Moneda > 0)
                         {
-                            sqlComm.Where(new TField("A", "Moneda"), OperadoresFiltros.igual, new TValue(pParam.Moneda));
+                            sqlComm.Where(new TField("A", "Moneda"), OperadoresFiltros.Igual, new TValue(pParam.Moneda));
                         }
                         if (sqlComm.Open())
                         {
@@ -189,7 +189,7 @@ namespace WELVAVEX.Contabilidad
             sqlComm.From(new TFrom("Tipo_Cambios", "A", true));
             // The maximum is taken per company from Cols.Empresa, so Cols.Empresa must be set
             // before calling.
-            sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.igual, new TValue(this.Cols.Empresa));
+            sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(this.Cols.Empresa));
 
             if (sqlComm.Open())
             {

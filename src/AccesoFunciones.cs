@@ -1,0 +1,4 @@
+// TBitacoraGeneral imports this namespace of the framework; nothing from it is used.
+namespace WELVAVEX.AccesoFunciones
+{
+}
