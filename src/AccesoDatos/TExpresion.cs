@@ -74,7 +74,7 @@ namespace WELVAVEX.AccesoDatos
         internal override string Sql(TParametros pParametros) =>
             Valor == null ? "NULL" : pParametros.Agregar(Valor);
 
-        /// <summary>A constant column keeps the type of its value.</summary>
+        /// <summary>A constant column keeps the type of its value (a string stays untyped, as text).</summary>
         internal override string SqlSelect(TParametros pParametros)
         {
             string tipo = Valor switch
@@ -83,7 +83,6 @@ namespace WELVAVEX.AccesoDatos
                 long _ => "bigint",
                 short _ => "smallint",
                 decimal _ => "decimal(38,10)",
-                string _ => "varchar(8000)",
                 _ => null
             };
             string sql = tipo == null ? Sql(pParametros) : "CAST(" + Sql(pParametros) + " AS " + tipo + ")";
