@@ -393,10 +393,6 @@ namespace WELVAVEX.Contabilidad
 
 				var insert = new TInsert(_Transaccion.Conexion);
 
-				// The ID is taken from the consecutive generator before the insert and written
-				// back into Cols, so the caller can read the new key after a successful save.
-				Cols.ID = Next_Identity();
-
 				insert.Table = "Catalogo_x_Centro_Costo";
 				insert.Into("Empresa", new TValue(Cols.Empresa));
 				insert.Into("ID", new TValue(Cols.ID));

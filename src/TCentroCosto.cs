@@ -495,13 +495,13 @@ namespace WELVAVEX.Contabilidad
                 vSql.Selected(new TField("A", "ID"));
                 // The casts and blank literals make this query fit the column names and types that
                 // Record_Col expects. Centro_Costo and Estado_CXCC become varchar, Estado becomes
-                // smallint, and Nombre, Padres and Usuario_Modifica become empty strings.
+                // int, and Nombre, Padres and Usuario_Modifica become empty strings.
                 // Fecha_Actualizacion is reused for Usuario_Fecha_Actualiza.
                 vSql.Selected(new TCast(new TField("A", "Centro_Costo") , TypeField.Varchar, "Centro_Costo"));
                 vSql.Selected(new TValue("", "Nombre"));
                 vSql.Selected(new TValue("", "Padres"));
                 vSql.Selected(new TValue(0, "Nivel"));
-                vSql.Selected(new TCast(new TField("A", "Estado"), TypeField.smallInt, "Estado"));
+                vSql.Selected(new TCast(new TField("A", "Estado"), TypeField.Int, "Estado"));
                 vSql.Selected(new TField("A", "Fecha_Actualizacion"));
                 vSql.Selected(new TValue("", "Usuario_Modifica"));
                 vSql.Selected(new TField("A", "Fecha_Actualizacion", "Usuario_Fecha_Actualiza"));

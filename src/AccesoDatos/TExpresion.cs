@@ -110,7 +110,8 @@ namespace WELVAVEX.AccesoDatos
     public enum TypeField
     {
         Varchar,
-        smallInt
+        smallInt,
+        Int
     }
 
     /// <summary>CAST(campo AS tipo) AS nombre.</summary>
@@ -128,7 +129,7 @@ namespace WELVAVEX.AccesoDatos
         }
 
         internal override string Sql(TParametros pParametros) =>
-            "CAST(" + _Campo.Sql(pParametros) + " AS " + (_Tipo == TypeField.Varchar ? "varchar(30)" : "smallint") + ")";
+            "CAST(" + _Campo.Sql(pParametros) + " AS " + (_Tipo == TypeField.Varchar ? "varchar(30)" : _Tipo == TypeField.Int ? "int" : "smallint") + ")";
 
         internal override string SqlSelect(TParametros pParametros) => Como(Sql(pParametros), _Nombre);
     }
