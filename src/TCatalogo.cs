@@ -86,7 +86,7 @@ namespace WELVAVEX.Contabilidad
                 upBuild.Table = "Catalogo";
                 // This passes an SQL expression as a field, not a value, so the addition runs
                 // against the current stored balance.
-                upBuild.SetValue("Saldo_00", new WELVAVEX.AccesoDatos.TField("", String.Format("Saldo_00 + {0}", this.Cols.Total)));
+                upBuild.SetValue("Saldo_00", new WELVAVEX.AccesoDatos.TField("", String.Format(System.Globalization.CultureInfo.InvariantCulture, "Saldo_00 + {0}", this.Cols.Total)));
                 upBuild.Where(new WELVAVEX.AccesoDatos.TField("ID"), WELVAVEX.AccesoDatos.TStandarQuery.OperadoresFiltros.Igual, new WELVAVEX.AccesoDatos.TValue(this.Cols.ID));
                 if (!upBuild.Execute())
                 {

@@ -38,18 +38,18 @@ namespace WELVAVEX.Contabilidad
 
 				var query = new TQuery(_Transaccion.Conexion);
 				query.Selected(new TField("A", "ID"));
-				query.From(new TFrom("Catalogo", "A", true));
+				query.From(new TFrom("SubTipos_Cuentas", "A", true));
 				query.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
-				// The outer query picks the IDs of this company's accounts whose Tipo is in the
-				// fixed set 3,4,6,7,8.
+				// The innermost query picks the IDs of this company's income and expense subtypes,
+				// those whose Tipo is in the fixed set 3,4,6,7,8, as TCatalogo's method does.
 				query.Where(new TField("A", "Tipo"), OperadoresFiltros.In, new TConjunto("3,4,6,7,8"));
 
 				var subQuery = new TQuery(_Transaccion.Conexion);
 				subQuery.Selected(new TField("B", "ID"));
 				subQuery.From(new TFrom("Catalogo", "B", true));
 				subQuery.Where(new TField("B", "Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
-				// Here Tipo is compared against the IDs returned by the outer query, not against
-				// the type codes. A row qualifies when its Tipo equals one of those account IDs.
+				// Catalogo.Tipo holds a subtype id, so an account qualifies when its Tipo is one
+				// of those subtypes.
 				subQuery.Where(new TField("B", "Tipo"), OperadoresFiltros.In, null, query);
 
 				// Every cost-centre row of the matching accounts gets the same Saldo_00 from Cols.
