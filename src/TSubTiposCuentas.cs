@@ -286,11 +286,9 @@ namespace WELVAVEX.Contabilidad
                 {
                     sqlComm.Where(new TField("A", "ID"), OperadoresFiltros.Igual, new TValue(pParam.Id));
                 }
-                // The test reads pParam.intTipo but the value filtered on is pParam.Tipo, so the
-                // two must be set together.
                 if (pParam.intTipo > 0)
                 {
-                    sqlComm.Where(new TField("A", "Tipo"), OperadoresFiltros.Igual, new TValue(pParam.Tipo));
+                    sqlComm.Where(new TField("A", "Tipo"), OperadoresFiltros.Igual, new TValue(pParam.intTipo));
                 }
                 if (pParam.Empresa > 0)
                 {
