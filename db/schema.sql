@@ -781,19 +781,21 @@ CREATE FUNCTION dbo.fnobtenernombreusuarioporlogin(p_login varchar) RETURNS varc
 $$;
 
 -- FCuentaValida(cuenta, centro_costo): '' when the account (Catalogo.ID) exists, is
--- active (Estado 1) and is linked to the cost centre in Catalogo_x_Centro_Costo;
--- otherwise a short reason in Spanish.
+-- active (Estado 1) and is linked to the cost centre in Catalogo_x_Centro_Costo by a
+-- row that is active (Estado '1') and of a detail account (EsHijo), as
+-- TCentroCosto.ListKey_CXCC requires of a pair; otherwise a short reason in Spanish.
 CREATE FUNCTION dbo.fcuentavalida(p_cuenta integer, p_centro_costo integer) RETURNS varchar
     LANGUAGE sql STABLE AS $$
     SELECT (CASE
                WHEN c.id IS NULL THEN 'La cuenta no existe'
                WHEN c.estado IS DISTINCT FROM 1 THEN 'La cuenta está inactiva'
-               WHEN NOT EXISTS (SELECT 1 FROM dbo.catalogo_x_centro_costo x
-                                 WHERE x.empresa = c.empresa AND x.id = c.id
-                                   AND x.centro_costo = p_centro_costo)
-                    THEN 'La cuenta no está asociada al centro de costo'
+               WHEN x.id IS NULL THEN 'La cuenta no está asociada al centro de costo'
+               WHEN x.estado IS DISTINCT FROM '1' THEN 'La cuenta está inactiva en el centro de costo'
+               WHEN x.eshijo IS NOT TRUE THEN 'La cuenta no es de detalle'
                ELSE ''
             END)::varchar
       FROM (SELECT 1) uno
       LEFT JOIN dbo.catalogo c ON c.id = p_cuenta
+      LEFT JOIN dbo.catalogo_x_centro_costo x
+             ON x.empresa = c.empresa AND x.id = c.id AND x.centro_costo = p_centro_costo
 $$;
