@@ -401,7 +401,7 @@ namespace WELVAVEX.Contabilidad
         }
 
         /// <summary>
-        /// Runs the stored procedure and returns the first column of its first row. Returns -1 on
+        /// Runs PL_Consecutivo and returns the first column of its first row. Returns -1 on
         /// failure. The result table is added to _Data and stays there until the next Clear.
         /// </summary>
         public int Next_Identity()
@@ -411,6 +411,7 @@ namespace WELVAVEX.Contabilidad
                 int v_ID = -1;
                 TStoreProcedure store_proce = new TStoreProcedure(_Transaccion.Conexion);
                 store_proce.ResultData = true;
+                store_proce.SpName = "PL_Consecutivo";
 
                 if (store_proce.Execute())
                 {

@@ -252,7 +252,7 @@ namespace WELVAVEX.Contabilidad
                 }
                 // The 1900-01-01 value is used throughout as the "no date" marker, the same
                 // default that Record_Col assigns.
-                if (pParam.FechaHasta != new DateTime(1900, 01, 01))
+                if (pParam.FechaDesde != new DateTime(1900, 01, 01))
                 {
                     _Query.Where(new TField("A", "Fecha"), OperadoresFiltros.Igual, new TValue(pParam.FechaDesde));
                 }
