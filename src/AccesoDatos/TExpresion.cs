@@ -110,7 +110,6 @@ namespace WELVAVEX.AccesoDatos
     public enum TypeField
     {
         Varchar,
-        smallInt,
         Int
     }
 
@@ -129,7 +128,7 @@ namespace WELVAVEX.AccesoDatos
         }
 
         internal override string Sql(TParametros pParametros) =>
-            "CAST(" + _Campo.Sql(pParametros) + " AS " + (_Tipo == TypeField.Varchar ? "varchar(30)" : _Tipo == TypeField.Int ? "int" : "smallint") + ")";
+            "CAST(" + _Campo.Sql(pParametros) + " AS " + (_Tipo == TypeField.Varchar ? "varchar(30)" : "int") + ")";
 
         internal override string SqlSelect(TParametros pParametros) => Como(Sql(pParametros), _Nombre);
     }

@@ -16,7 +16,6 @@ namespace WELVAVEX.Contabilidad
         public string Padres { get; set; }
         public int TipoDoc { get; set; }
         public int intTipo { get; set; }
-        public int Tipo { get; set; }
         public int Estado { get; set; } = -1;
         public string EstadoDoc { get; set; }
         public string Numero { get; set; }
