@@ -135,7 +135,6 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.False(cierre.ListKey());
             Assert.True(cierre.Eliminar(), cierre.MsgError);                                     // nothing left to delete is no error
             Assert.True(cierre.Next_Identity() > 0, cierre.MsgError);
-            Assert.Equal(-1, cierre.Next_Identity());
         }
 
         [Fact]

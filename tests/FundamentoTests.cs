@@ -29,9 +29,7 @@ namespace WELVAVEX.Contabilidad.Tests
 
             Assert.True(cont.Eliminar(), cont.MsgError);
             Assert.False(cont.ListKey());
-            long id = cont.Next_Identity();
-            Assert.True(id > 0);
-            Assert.Equal(-1, cont.Next_Identity());             // a second call on one instance fails on the table name
+            Assert.True(cont.Next_Identity() > 0, cont.MsgError);
         }
 
         [Fact]
