@@ -18,10 +18,18 @@ namespace WELVAVEX.AccesoDatos
     /// <summary>Something that a statement can select, compare or write: a field, a value or a function of them.</summary>
     public abstract class TExpresion
     {
+        /// <summary>The alias that names the expression in a select list; "" for none.</summary>
+        protected string Nombre { get; }
+
+        protected TExpresion(string pNombre = "")
+        {
+            Nombre = pNombre;
+        }
+
         internal abstract string Sql(TParametros pParametros);
 
         /// <summary>The expression as an item of a select list, with its alias.</summary>
-        internal virtual string SqlSelect(TParametros pParametros) => Sql(pParametros);
+        internal virtual string SqlSelect(TParametros pParametros) => Como(Sql(pParametros), Nombre);
 
         /// <summary>A plain C# value stands for a TValue of it.</summary>
         internal static TExpresion De(object pValor) => pValor as TExpresion ?? new TValue(pValor);
@@ -38,37 +46,31 @@ namespace WELVAVEX.AccesoDatos
     {
         private readonly string _Alias;
         private readonly string _Campo;
-        private readonly string _Nombre;
 
         public TField(string pCampo) : this("", pCampo, "") { }
 
         public TField(string pAlias, string pCampo) : this(pAlias, pCampo, "") { }
 
-        public TField(string pAlias, string pCampo, string pNombre)
+        public TField(string pAlias, string pCampo, string pNombre) : base(pNombre)
         {
             _Alias = pAlias;
             _Campo = pCampo;
-            _Nombre = pNombre;
         }
 
         internal override string Sql(TParametros pParametros) =>
             string.IsNullOrEmpty(_Alias) ? _Campo : _Alias + "." + _Campo;
-
-        internal override string SqlSelect(TParametros pParametros) => Como(Sql(pParametros), _Nombre);
     }
 
     /// <summary>A value, always sent as a parameter; null is SQL NULL. With a name it is a constant column.</summary>
     public class TValue : TExpresion
     {
         internal object Valor { get; }
-        private readonly string _Nombre;
 
         public TValue(object pValor) : this(pValor, "") { }
 
-        public TValue(object pValor, string pNombre)
+        public TValue(object pValor, string pNombre) : base(pNombre)
         {
             Valor = pValor;
-            _Nombre = pNombre;
         }
 
         internal override string Sql(TParametros pParametros) =>
@@ -86,7 +88,7 @@ namespace WELVAVEX.AccesoDatos
                 _ => null
             };
             string sql = tipo == null ? Sql(pParametros) : "CAST(" + Sql(pParametros) + " AS " + tipo + ")";
-            return Como(sql, _Nombre);
+            return Como(sql, Nombre);
         }
     }
 
@@ -118,19 +120,15 @@ namespace WELVAVEX.AccesoDatos
     {
         private readonly TField _Campo;
         private readonly TypeField _Tipo;
-        private readonly string _Nombre;
 
-        public TCast(TField pCampo, TypeField pTipo, string pNombre)
+        public TCast(TField pCampo, TypeField pTipo, string pNombre) : base(pNombre)
         {
             _Campo = pCampo;
             _Tipo = pTipo;
-            _Nombre = pNombre;
         }
 
         internal override string Sql(TParametros pParametros) =>
             "CAST(" + _Campo.Sql(pParametros) + " AS " + (_Tipo == TypeField.Varchar ? "varchar(30)" : "int") + ")";
-
-        internal override string SqlSelect(TParametros pParametros) => Como(Sql(pParametros), _Nombre);
     }
 
     /// <summary>The first pLargo characters of a field from pInicio, counted from 0.</summary>
@@ -139,53 +137,41 @@ namespace WELVAVEX.AccesoDatos
         private readonly TField _Campo;
         private readonly int _Inicio;
         private readonly int _Largo;
-        private readonly string _Nombre;
 
-        public TSubString(TField pCampo, int pInicio, int pLargo, string pNombre)
+        public TSubString(TField pCampo, int pInicio, int pLargo, string pNombre) : base(pNombre)
         {
             _Campo = pCampo;
             _Inicio = pInicio;
             _Largo = pLargo;
-            _Nombre = pNombre;
         }
 
         internal override string Sql(TParametros pParametros) =>
             "SUBSTRING(" + _Campo.Sql(pParametros) + ", " + (_Inicio + 1) + ", " + _Largo + ")";
-
-        internal override string SqlSelect(TParametros pParametros) => Como(Sql(pParametros), _Nombre);
     }
 
     public class TMax : TExpresion
     {
         private readonly TField _Campo;
-        private readonly string _Nombre;
 
-        public TMax(TField pCampo, string pNombre)
+        public TMax(TField pCampo, string pNombre) : base(pNombre)
         {
             _Campo = pCampo;
-            _Nombre = pNombre;
         }
 
         internal override string Sql(TParametros pParametros) => "MAX(" + _Campo.Sql(pParametros) + ")";
-
-        internal override string SqlSelect(TParametros pParametros) => Como(Sql(pParametros), _Nombre);
     }
 
     /// <summary>COUNT of a field, as an int.</summary>
     public class TCount : TExpresion
     {
         private readonly TField _Campo;
-        private readonly string _Nombre;
 
-        public TCount(TField pCampo, string pNombre)
+        public TCount(TField pCampo, string pNombre) : base(pNombre)
         {
             _Campo = pCampo;
-            _Nombre = pNombre;
         }
 
         internal override string Sql(TParametros pParametros) => "CAST(COUNT(" + _Campo.Sql(pParametros) + ") AS int)";
-
-        internal override string SqlSelect(TParametros pParametros) => Como(Sql(pParametros), _Nombre);
     }
 
     public class TTrim : TExpresion
@@ -205,19 +191,15 @@ namespace WELVAVEX.AccesoDatos
     {
         private readonly TField _Campo;
         private readonly string _Estilo;
-        private readonly string _Nombre;
 
-        public TConvertToString(TField pCampo, string pEstilo, string pNombre)
+        public TConvertToString(TField pCampo, string pEstilo, string pNombre) : base(pNombre)
         {
             _Campo = pCampo;
             _Estilo = pEstilo;
-            _Nombre = pNombre;
         }
 
         internal override string Sql(TParametros pParametros) =>
             "CONVERT(varchar, " + _Campo.Sql(pParametros) + ", " + _Estilo + ")";
-
-        internal override string SqlSelect(TParametros pParametros) => Como(Sql(pParametros), _Nombre);
 
         /// <summary>A date compared with this text is written in the same style.</summary>
         internal object Formato(object pValor) =>
@@ -232,15 +214,13 @@ namespace WELVAVEX.AccesoDatos
     {
         private readonly TField _Expresion;
         private readonly TField _Sino;
-        private readonly string _Nombre;
         private readonly List<(Func<TParametros, string> Cuando, TField Entonces)> _Casos =
             new List<(Func<TParametros, string>, TField)>();
 
-        public TCase(TField pExpresion, TField pSino, string pNombre)
+        public TCase(TField pExpresion, TField pSino, string pNombre) : base(pNombre)
         {
             _Expresion = pExpresion;
             _Sino = pSino;
-            _Nombre = pNombre;
         }
 
         public void AddWhen(TValue pValor, TField pEntonces)
@@ -262,7 +242,5 @@ namespace WELVAVEX.AccesoDatos
                 sql += " WHEN " + caso.Cuando(pParametros) + " THEN " + caso.Entonces.Sql(pParametros);
             return sql + " ELSE " + _Sino.Sql(pParametros) + " END";
         }
-
-        internal override string SqlSelect(TParametros pParametros) => Como(Sql(pParametros), _Nombre);
     }
 }
