@@ -1142,6 +1142,7 @@ namespace WELVAVEX.Contabilidad
                     // column of the first row must be an int, or Field of int throws and the
                     // method returns -1 through the catch.
                     Valor.Data.TableName = "Consecutivo";
+                    if (this._Data.Tables.Contains("Consecutivo")) this._Data.Tables.Remove("Consecutivo");
                     this._Data.Tables.Add(Valor.Data);
                     Resp = Convert.ToInt32(Valor.Data.Rows[0].Field<int>(0));
                 }

@@ -586,6 +586,7 @@ namespace WELVAVEX.Contabilidad
                 if (spQuery.Execute()==true)
                 {
                     spQuery.Data.TableName = "Consecutivo";
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(spQuery.Data);
                     Reg = spQuery.Data.Rows[0].Field<int>(0);
                 }

@@ -612,6 +612,7 @@ namespace WELVAVEX.Contabilidad
 				{
 					query.Data.TableName = "Consecutivo";
 					// The result table is kept in _Data under the name "Consecutivo".
+					if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
 					_Data.Tables.Add(query.Data);
 					// The value is read from the first column of the first row returned.
 					rpta = query.Data.Rows[0].Field<int>(0);

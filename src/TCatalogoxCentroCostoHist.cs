@@ -456,6 +456,7 @@ namespace WELVAVEX.Contabilidad
                     NextId.Data.TableName = "Consecutivo";
                     // The result table is added to _Data and kept there; a later Clear in ListKey
                     // or Listar removes it.
+                    if (this._Data.Tables.Contains("Consecutivo")) this._Data.Tables.Remove("Consecutivo");
                     this._Data.Tables.Add(NextId.Data);
                     // Field<int> throws if the procedure returns no row or a non-integer first
                     // column; the catch then turns it into -1.

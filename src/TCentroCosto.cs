@@ -662,6 +662,7 @@ namespace WELVAVEX.Contabilidad
                 if (vSp.Execute())
                 {
                     vSp.Data.TableName = "Consecutivo";
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(vSp.Data);
                     // If the value is DBNull, Field<int> throws, and the method returns -1 through
                     // the catch.

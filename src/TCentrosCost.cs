@@ -336,6 +336,7 @@ namespace WELVAVEX.Contabilidad
                     vStore.Data.TableName = "Consecutivo";
                     // The result table is named "Consecutivo" and added to _Data after whatever
                     // tables are already there.
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(vStore.Data);
                     // The value is the first column of the first row. An empty result throws here,
                     // the exception is caught, and the method returns -1.

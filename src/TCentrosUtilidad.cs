@@ -321,6 +321,7 @@ namespace WELVAVEX.Contabilidad
                     vStore.Data.TableName = "Consecutivo";
                     // The result is added to _Data under the name "Consecutivo", after any tables
                     // already present.
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(vStore.Data);
                     // The value is read from the first column of the first row. If no row comes
                     // back, the exception is caught and the method returns -1.

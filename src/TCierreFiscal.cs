@@ -320,8 +320,7 @@ namespace WELVAVEX.Contabilidad
         }
         /// <summary>
         /// Runs PL_Consecutivo and returns the first column of its first row as the next number, or
-        /// -1 on failure. The result table is added to _Data under the name "Consecutivo", so a
-        /// second call on the same DataSet will fail on the duplicate table name and return -1.
+        /// -1 on failure. The result table replaces any earlier "Consecutivo" table in _Data.
         /// </summary>
         public int Next_Identity()
         {
@@ -334,6 +333,7 @@ namespace WELVAVEX.Contabilidad
                 if(lxsProcedure.Execute())
                 {
                     lxsProcedure.Data.TableName = "Consecutivo";
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(lxsProcedure.Data);
                     lxsIdentity = lxsProcedure.Data.Rows[0].Field<int>(0);
                 }

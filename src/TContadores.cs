@@ -244,8 +244,7 @@ namespace WELVAVEX.Contabilidad
         }
         /// <summary>
         /// Same sequence call as in TCierreFiscal. It returns the first cell of the PL_Consecutivo
-        /// result, or -1. A repeated call on one instance fails when adding a second "Consecutivo"
-        /// table.
+        /// result, or -1.
         /// </summary>
         public int Next_Identity()
         {
@@ -258,6 +257,7 @@ namespace WELVAVEX.Contabilidad
                 if(lxsProcedure.Execute())
                 {
                     lxsProcedure.Data.TableName = "Consecutivo";
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(lxsProcedure.Data);
                     lxsIdentity = lxsProcedure.Data.Rows[0].Field<int>(0);
                 }

@@ -287,6 +287,7 @@ namespace WELVAVEX.Contabilidad
                 if (_sentencia.Execute())
                 {
                     _sentencia.Data.TableName = "Consecutivo";
+                    if (this._Data.Tables.Contains("Consecutivo")) this._Data.Tables.Remove("Consecutivo");
                     this._Data.Tables.Add(_sentencia.Data);
                     // If the procedure returns no rows, Rows[0] throws and the catch returns -1.
                     _Result = _sentencia.Data.Rows[0].Field<Int32>(0);

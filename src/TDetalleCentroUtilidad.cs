@@ -291,6 +291,7 @@ namespace WELVAVEX.Contabilidad
                 if (_sentencia.Execute())
                 {
                     _sentencia.Data.TableName = "Consecutivo";
+                    if (this._Data.Tables.Contains("Consecutivo")) this._Data.Tables.Remove("Consecutivo");
                     this._Data.Tables.Add(_sentencia.Data);
                     _Result = _sentencia.Data.Rows[0].Field<Int32>(0);
                 }

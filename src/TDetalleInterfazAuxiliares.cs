@@ -416,6 +416,7 @@ namespace WELVAVEX.Contabilidad
                 if (store_proce.Execute())
                 {
                     store_proce.Data.TableName = "Consecutivo";
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(store_proce.Data);
 
                     v_ID = store_proce.Data.Rows[0].Field<int>(0);

@@ -293,9 +293,9 @@ namespace WELVAVEX.Contabilidad
                 if (_sp.Execute())
                 {
                     _sp.Data.TableName = "Consecutivo";
-                    // The result table is added next to whatever _Data already holds. Adding a
-                    // second table with the name Consecutivo to the same DataSet throws, so a
-                    // second call on the same instance ends in the catch and returns -1.
+                    // The result table replaces an earlier Consecutivo table, next to whatever
+                    // else _Data holds.
+                    if (this._Data.Tables.Contains("Consecutivo")) this._Data.Tables.Remove("Consecutivo");
                     this._Data.Tables.Add(_sp.Data);
                     _number = _sp.Data.Rows[0].Field<int>(0);
                 }

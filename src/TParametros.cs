@@ -340,8 +340,8 @@ namespace WELVAVEX.Contabilidad
                 if (_sp.Execute())
                 {
                     _sp.Data.TableName = "Consecutivo";
-                    // The added table is named Consecutivo; a second call on the same instance
-                    // tries to add that name again, which throws, so the method returns -1.
+                    // The added table is named Consecutivo and replaces the one of an earlier call.
+                    if (this._Data.Tables.Contains("Consecutivo")) this._Data.Tables.Remove("Consecutivo");
                     this._Data.Tables.Add(_sp.Data);
                     _number = _sp.Data.Rows[0].Field<int>(0);
                 }

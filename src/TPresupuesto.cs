@@ -510,6 +510,7 @@ namespace WELVAVEX.Contabilidad
                     Cmd.Data.TableName = "Consecutivo";
                     // The procedure result is kept in _Data under the table name "Consecutivo"
                     // alongside any table already there.
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(Cmd.Data);
 
                     // Reads column 0 of the first row as int. An empty result or a null value

@@ -503,6 +503,7 @@ public class TPresupuestoHist : TManagerTable
                 SQLSelect.Data.TableName = "Consecutivo";
                 // The result table is added to _Data after whatever it already holds, so Tables[0]
                 // is not replaced by this call.
+                if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                 _Data.Tables.Add(SQLSelect.Data);
                 // An empty result throws on Rows[0]. The catch block turns that into -1.
                 Result = SQLSelect.Data.Rows[0].Field<int>(0);

@@ -325,6 +325,7 @@ public class TSAPDimensiones : TManagerTable
             {
                 SQLSelect.Data.TableName = "Consecutivo";
                 // The result table is added after any tables already in _Data.
+                if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                 _Data.Tables.Add(SQLSelect.Data);
                 // An empty result throws on Rows[0], and the catch block returns -1.
                 Result = SQLSelect.Data.Rows[0].Field<int>(0);

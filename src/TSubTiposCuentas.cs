@@ -395,6 +395,7 @@ namespace WELVAVEX.Contabilidad
                     sqlComm.Data.TableName = "Consecutivo";
                     // The procedure result is added to _Data without calling Clear, so any table
                     // already there stays at index 0 and a later Record_Load would read that one.
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(sqlComm.Data);
                     // Reads the first column of the first row. An empty result throws here and
                     // ends up as -1 through the catch.

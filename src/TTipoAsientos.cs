@@ -315,6 +315,7 @@ namespace WELVAVEX.Contabilidad
                     sqlComm.Data.TableName = "Consecutivo";
                     // The result is added without Clear, so _Data.Tables[0] may still hold an
                     // earlier query.
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(sqlComm.Data);
                     // An empty result throws, and the catch turns it into -1.
                     Result = sqlComm.Data.Rows[0].Field<int>(0);

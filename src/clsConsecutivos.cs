@@ -431,6 +431,7 @@ namespace WELVAVEX.Contabilidad
                     // The result is also added to _Data, so after Guardar that DataSet holds a
                     // "Consecutivo" table next to any earlier query data.
                     _Store.Data.TableName = "Consecutivo";
+                    if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(_Store.Data);
                     result = _Store.Data.Rows[0].Field<int>(0);
                 }

@@ -98,11 +98,10 @@ namespace WELVAVEX.Contabilidad.Tests
             enc.Cols = new TRegInterfazAuxiliares { Empresa = empresa, ID = 99, Tipo = 5, Fecha = new DateTime(2024, 3, 5), Descripcion = "Inventario", IdModulo = 7, MsgError = "", Asiento_ID = 12 };
             Assert.True(enc.Guardar(), enc.MsgError);
             int primero = enc.Cols.ID;
-            Assert.NotEqual(99, primero);                       // the ID comes from GEN_SigContadorAuxiliarWeb
-            var otro = new TInterfazAuxiliares(Db.Conexion());   // one Guardar an instance: Next_Identity keeps its table in _Data
-            otro.Cols = new TRegInterfazAuxiliares { Empresa = empresa, Tipo = 5, Fecha = new DateTime(2024, 3, 20), Descripcion = "Ventas", MsgError = "" };
-            Assert.True(otro.Guardar(), otro.MsgError);
-            int segundo = otro.Cols.ID;
+            Assert.True(primero > 0 && primero != 99);           // the ID comes from GEN_SigContadorAuxiliarWeb
+            enc.Cols = new TRegInterfazAuxiliares { Empresa = empresa, Tipo = 5, Fecha = new DateTime(2024, 3, 20), Descripcion = "Ventas", MsgError = "" };
+            Assert.True(enc.Guardar(), enc.MsgError);            // a second Guardar on the same instance
+            int segundo = enc.Cols.ID;
             Assert.True(segundo > primero);
 
             var lista = new TInterfazAuxiliares(Db.Conexion());
