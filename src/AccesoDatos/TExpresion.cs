@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace WELVAVEX.AccesoDatos
 {
     /// <summary>The values of one statement, sent to the database as its parameters @p0, @p1, ...</summary>
-    public class TParametros
+    internal class TParametros
     {
         internal List<object> Valores { get; } = new List<object>();
 

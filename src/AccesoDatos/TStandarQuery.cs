@@ -50,7 +50,7 @@ namespace WELVAVEX.AccesoDatos
             _Where.Add(new List<TWhere> { new TWhere(pIzquierda, pOperador, pDerecha, pSubConsulta) });
         }
 
-        protected string SqlWhere(TParametros pParametros)
+        private protected string SqlWhere(TParametros pParametros)
         {
             if (_Where.Count == 0) return "";
             return " WHERE " + string.Join(" AND ", _Where.Select(o => o.Count == 1
@@ -62,7 +62,7 @@ namespace WELVAVEX.AccesoDatos
         /// Runs a statement with its values as parameters: into pDatos when it is given, else for
         /// its effect. On a database error it returns false and leaves the text in MSG_Error.
         /// </summary>
-        protected bool Ejecutar(string pSql, TParametros pParametros, DataTable pDatos,
+        private protected bool Ejecutar(string pSql, TParametros pParametros, DataTable pDatos,
             CommandType pTipo = CommandType.Text)
         {
             try
