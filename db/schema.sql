@@ -1,6 +1,6 @@
 -- Contabilidad: the database that the code in src/ needs, on PostgreSQL 15.
 --
--- PostgreSQL stands in for SQL Server here (see DESIGN.md). Every name is created
+-- PostgreSQL stands in for SQL Server here. Every name is created
 -- unquoted, so it is stored in lower case and the code's mixed spellings
 -- (Detalle_asiento, ID/Id/id, Saldo_00, ...) all resolve, as on SQL Server.
 -- Every object lives in schema dbo; the database has search_path = dbo, public
@@ -523,10 +523,6 @@ CREATE SEQUENCE dbo.pl_consecutivo_seq;
 CREATE FUNCTION dbo.isnull(a anycompatible, b anycompatible) RETURNS anycompatible
     LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce(a, b) $$;
 
--- len(text): SQL Server's LEN, the length without trailing blanks.
-CREATE FUNCTION dbo.len(s text) RETURNS integer
-    LANGUAGE sql IMMUTABLE STRICT AS $$ SELECT length(rtrim(s)) $$;
-
 -- len(number): SQL Server's LEN on a whole number, the length of its text (len(7) = 1).
 CREATE FUNCTION dbo.len(n bigint) RETURNS integer
     LANGUAGE sql IMMUTABLE STRICT AS $$ SELECT length(n::text) $$;
@@ -549,23 +545,8 @@ CREATE OPERATOR dbo.~ (RIGHTARG = boolean, FUNCTION = dbo.bit_not);
 CREATE FUNCTION dbo.bit_eq_int(b boolean, i integer) RETURNS boolean
     LANGUAGE sql IMMUTABLE STRICT AS $$ SELECT b = (i <> 0) $$;
 
--- bit_ne_int(b, i): the negation of bit_eq_int.
-CREATE FUNCTION dbo.bit_ne_int(b boolean, i integer) RETURNS boolean
-    LANGUAGE sql IMMUTABLE STRICT AS $$ SELECT b <> (i <> 0) $$;
-
--- int_eq_bit(i, b): bit_eq_int with the operands swapped.
-CREATE FUNCTION dbo.int_eq_bit(i integer, b boolean) RETURNS boolean
-    LANGUAGE sql IMMUTABLE STRICT AS $$ SELECT b = (i <> 0) $$;
-
--- int_ne_bit(i, b): the negation of int_eq_bit.
-CREATE FUNCTION dbo.int_ne_bit(i integer, b boolean) RETURNS boolean
-    LANGUAGE sql IMMUTABLE STRICT AS $$ SELECT b <> (i <> 0) $$;
-
--- bit = int, bit <> int (credito =1) and the swapped forms.
+-- bit = int (credito =1).
 CREATE OPERATOR dbo.=  (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = dbo.bit_eq_int);
-CREATE OPERATOR dbo.<> (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = dbo.bit_ne_int);
-CREATE OPERATOR dbo.=  (LEFTARG = integer, RIGHTARG = boolean, FUNCTION = dbo.int_eq_bit);
-CREATE OPERATOR dbo.<> (LEFTARG = integer, RIGHTARG = boolean, FUNCTION = dbo.int_ne_bit);
 
 -- =====================================================================
 -- Stored procedures and functions that the code calls
@@ -654,23 +635,15 @@ $$;
 -- and balanced into Saldo_01..Saldo_12 (the month of each entry's Fecha) of Catalogo
 -- and Catalogo_x_Centro_Costo, debits adding and credits subtracting, and sets them
 -- Aplicado (3); with aplica false it takes the listed Aplicado entries back out and
--- sets them Aprobado (2). Unbalanced entries and entries in another state are left
--- as they are. A missing Catalogo_x_Centro_Costo row is added first. Fecha (the run
--- date) does not select anything: each entry's own Fecha gives the month. Returns the
--- number of entries posted or unposted. Runs inside the caller's transaction.
+-- sets them Digitado (1). Unbalanced entries and entries in another state are left
+-- as they are. Fecha (the run date) does not select anything: each entry's own Fecha
+-- gives the month. Returns the number of entries posted or unposted.
 CREATE FUNCTION dbo.aplicaasientomasivo(p_empresa integer, p_fecha timestamp, p_aplica boolean, p_usuario varchar) RETURNS integer
     LANGUAGE plpgsql VOLATILE AS $$
 DECLARE
     v_ids   integer[];
     v_signo integer := CASE WHEN p_aplica THEN 1 ELSE -1 END;
 BEGIN
-    -- Lock the listed headers of the company so that two runs cannot post them twice.
-    PERFORM 1
-       FROM dbo.encabezado_asiento e
-      WHERE e.empresa = p_empresa
-        AND e.id IN (SELECT m.id FROM dbo.encabezado_asiento_mayoriza m)
-        FOR UPDATE;
-
     SELECT array_agg(e.id ORDER BY e.id) INTO v_ids
       FROM dbo.encabezado_asiento e
      WHERE e.empresa = p_empresa
@@ -683,13 +656,6 @@ BEGIN
     IF v_ids IS NULL THEN
         RETURN 0;
     END IF;
-
-    -- Every account and cost centre posted to gets its Catalogo_x_Centro_Costo row.
-    PERFORM dbo.insertar_catalogo_x_centrocosto(p_empresa, x.cuenta, x.centro_costo)
-       FROM (SELECT DISTINCT d.cuenta, coalesce(d.centro_costo, 0) AS centro_costo
-               FROM dbo.detalle_asiento d
-               JOIN dbo.catalogo c ON c.empresa = p_empresa AND c.id = d.cuenta
-              WHERE d.asiento = ANY (v_ids)) x;
 
     -- Movements per account and cost centre, one column per month, added to
     -- Catalogo (summed over the cost centres) and to Catalogo_x_Centro_Costo.
@@ -742,7 +708,7 @@ BEGIN
      WHERE x.empresa = p_empresa AND x.id = m.cuenta AND x.centro_costo = m.centro_costo;
 
     UPDATE dbo.encabezado_asiento
-       SET estado = CASE WHEN p_aplica THEN 3 ELSE 2 END,
+       SET estado = CASE WHEN p_aplica THEN 3 ELSE 1 END,
            usuario_modifica = p_usuario,
            usuario_fecha_actualiza = localtimestamp
      WHERE id = ANY (v_ids);

@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Sets up the PostgreSQL database that stands in for SQL Server (see DESIGN.md).
+# Sets up the PostgreSQL database that stands in for SQL Server.
 #
 #   db/setup.sh [database]      (run as root; database defaults to contabilidad)
 #

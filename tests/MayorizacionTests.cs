@@ -161,7 +161,7 @@ namespace WELVAVEX.Contabilidad.Tests
             emp.Aplicar(false);
             enc.Cols = new TRegEncabezadoAsiento { DigitadoX = "eva", Reversado = "eva", Modificado = "eva" };
             Assert.True(enc.ModificarAsientoDesaplicar(false), enc.MsgError);
-            Assert.Equal("2:luis:eva:eva:eva,2:luis:eva:eva:eva", Estados(emp.Numero));
+            Assert.Equal("1:luis:eva:eva:eva,1:luis:eva:eva:eva", Estados(emp.Numero));
             emp.Saldos(emp.Caja, 0, 0);
             emp.Saldos(emp.Ventas, 0, 0);
             Assert.True(lista.Eliminar(), lista.MsgError);

@@ -82,9 +82,6 @@ namespace WELVAVEX.AccesoDatos
             string tipo = Valor switch
             {
                 int _ => "int",
-                long _ => "bigint",
-                short _ => "smallint",
-                decimal _ => "decimal(38,10)",
                 _ => null
             };
             string sql = tipo == null ? Sql(pParametros) : "CAST(" + Sql(pParametros) + " AS " + tipo + ")";

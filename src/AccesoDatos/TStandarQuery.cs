@@ -116,12 +116,10 @@ namespace WELVAVEX.AccesoDatos
                         return izquierda + " IN (" + _SubConsulta.Sql(pParametros) + ")";
                     if (_Derecha is TConjunto lista)
                         return izquierda + " IN (" + lista.Texto + ")";
-                    string conjunto = TExpresion.De(_Derecha).Sql(pParametros);
-                    return izquierda + " IN " + (conjunto.TrimStart().StartsWith("(") ? conjunto : "(" + conjunto + ")");
+                    return izquierda + " IN " + TExpresion.De(_Derecha).Sql(pParametros);
                 case TStandarQuery.OperadoresFiltros.Like:
                 case TStandarQuery.OperadoresFiltros.LIKE_INI:
-                    object patron = _Derecha is TConjunto texto ? texto.Texto
-                        : _Derecha is TValue valor ? valor.Valor : _Derecha;
+                    object patron = _Derecha is TConjunto texto ? texto.Texto : ((TValue)_Derecha).Valor;
                     return izquierda + " LIKE " + pParametros.Agregar(patron + "%");
             }
             string derecha = _Izquierda is TConvertToString convertido && _Derecha is TValue fecha

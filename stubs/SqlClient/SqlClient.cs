@@ -55,8 +55,6 @@ namespace System.Data.SqlClient
         public CommandType CommandType { get; set; } = CommandType.Text;
         public SqlParameterCollection Parameters { get; } = new SqlParameterCollection();
 
-        public SqlCommand() { }
-
         public SqlCommand(string cmdText, SqlConnection connection)
         {
             CommandText = cmdText;
@@ -133,8 +131,6 @@ namespace System.Data.SqlClient
                     return b ? "true" : "false";
                 case DateTime d:
                     return d.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
-                case Enum e:
-                    return Convert.ToInt64(e).ToString(CultureInfo.InvariantCulture);
                 case IFormattable f:
                     return f.ToString(null, CultureInfo.InvariantCulture);
                 default:
