@@ -1052,11 +1052,12 @@ namespace WELVAVEX.Contabilidad
             }
         }
         /// <summary>
-        /// Appends one record per row to ColsList. Because Record_Col works through Cols, Cols
+        /// Replaces ColsList with one record per row. Because Record_Col works through Cols, Cols
         /// holds the last row once the loop ends.
         /// </summary>
         private void Record_Load_List()
         {
+            this.ColsList = new List<TRegCatalogo>();
             foreach (DataRow Item in this._Data.Tables[0].Rows)
             {
                 TRegCatalogo Registro = new TRegCatalogo();

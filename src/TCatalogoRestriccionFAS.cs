@@ -96,10 +96,8 @@ namespace WELVAVEX.Contabilidad
                         return true;
                     }
 
-                    // An empty result is logged here as "not found", but MsgError takes the
-                    // query's error text, which may be empty in this case.
                     Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                    MsgError = Q.MSG_Error;
+                    MsgError = "No hay datos por mostrar";
                     return false;
                 }
 
@@ -198,8 +196,7 @@ namespace WELVAVEX.Contabilidad
                         this._Eof = false;
                         this.Clear();
                         _Data.Tables.Add(Q.Data);
-                        // Rows are appended to ColsList without clearing it first, so calling a
-                        // list method twice on the same instance accumulates results.
+                        // The rows replace what ColsList held before.
                         Record_Load_List();
                         return true;
                     }
@@ -282,10 +279,11 @@ namespace WELVAVEX.Contabilidad
         }
 
         /// <summary>
-        /// Converts every row of the loaded table into a record appended to ColsList.
+        /// Converts every row of the loaded table into a record of a new ColsList.
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList = new List<TRegCatalogoRestriccionFAS>();
             foreach (System.Data.DataRow row in _Data.Tables[0].Rows)
             {
                 TRegCatalogoRestriccionFAS fila = new TRegCatalogoRestriccionFAS();

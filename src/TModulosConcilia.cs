@@ -23,8 +23,7 @@ namespace WELVAVEX.Contabilidad
         public TRegModulosConcilia Cols { get; set; }
 
         /// <summary>
-        /// Filled by Listar. It is never cleared here, so calling Listar twice on the same instance
-        /// appends the second result after the first.
+        /// Filled by Listar; each Listar replaces the rows of the one before.
         /// </summary>
         public List<TRegModulosConcilia> ColsList { get; set; }
 
@@ -125,9 +124,7 @@ namespace WELVAVEX.Contabilidad
                     else
                     {
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        // MsgError takes the query's error text here, not the "not found" text
-                        // that was logged, because the query itself succeeded.
-                        this.MsgError = _Query.MSG_Error;
+                        this.MsgError = "No hay datos por mostrar";
                         return false;
                     }
 
@@ -241,11 +238,12 @@ namespace WELVAVEX.Contabilidad
         }
 
         /// <summary>
-        /// Appends one record per row of the current result table to ColsList.
+        /// Replaces ColsList with one record per row of the current result table.
         /// </summary>
         private void Record_Load_List()
         {
 
+            ColsList = new List<TRegModulosConcilia>();
             foreach (DataRow _Item in this._Data.Tables[0].Rows)
             {
                 TRegModulosConcilia _Cols = new TRegModulosConcilia();

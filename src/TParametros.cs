@@ -22,7 +22,7 @@ namespace WELVAVEX.Contabilidad
         public TRegParametros Cols { get; set; }
 
         /// <summary>
-        /// Filled by Listar and never cleared here; repeated calls on one instance accumulate rows.
+        /// Filled by Listar; each Listar replaces the rows of the one before.
         /// </summary>
         public List<TRegParametros> ColsList { get; set; }
 
@@ -149,9 +149,7 @@ namespace WELVAVEX.Contabilidad
                     else
                     {
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        // The logged text says "not found", but MsgError receives the query's own
-                        // error text, since the query succeeded.
-                        this.MsgError = _Query.MSG_Error;
+                        this.MsgError = "No hay datos por mostrar";
                         return false;
                     }
 
@@ -280,12 +278,13 @@ namespace WELVAVEX.Contabilidad
         }
 
         /// <summary>
-        /// Appends each row of the current result table to ColsList; Cols ends up holding the last
+        /// Replaces ColsList with the rows of the current result table; Cols ends up holding the last
         /// row.
         /// </summary>
         private void Record_Load_List()
         {
 
+            ColsList = new List<TRegParametros>();
             foreach (DataRow _Item in this._Data.Tables[0].Rows)
             {
                 TRegParametros _Cols = new TRegParametros();

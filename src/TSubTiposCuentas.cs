@@ -140,11 +140,8 @@ namespace WELVAVEX.Contabilidad
                     }
                     else
                     {
-                        // On an empty result the logged text is fixed, but MsgError receives the
-                        // command's own error text, which may be empty when the query itself
-                        // succeeded.
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        MsgError = sqlComm.MSG_Error;
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }
@@ -202,7 +199,7 @@ namespace WELVAVEX.Contabilidad
                         // The log entry names ListKey, not ListKeyEmpresa, so log lines from the
                         // two methods look the same.
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        MsgError = sqlComm.MSG_Error;
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }
@@ -307,8 +304,7 @@ namespace WELVAVEX.Contabilidad
                         _Eof = false;
                         Clear();
                         _Data.Tables.Add(sqlComm.Data);
-                        // ColsList is not cleared here, so calling Listar twice adds the second
-                        // result after the first.
+                        // The rows replace what ColsList held before.
                         Record_Load_List();
                         return true;
                     }
@@ -341,6 +337,7 @@ namespace WELVAVEX.Contabilidad
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList = new List<TRegSubTiposCuentas>();
             foreach (DataRow Item in _Data.Tables[0].Rows)
             {
                 TRegSubTiposCuentas Reg = new();

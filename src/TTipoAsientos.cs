@@ -134,10 +134,8 @@ namespace WELVAVEX.Contabilidad
                     }
                     else
                     {
-                        // When nothing is found, MsgError holds the query's error text, which may
-                        // be empty, not the "not found" message that is logged.
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        MsgError = sqlComm.MSG_Error;
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }
@@ -230,7 +228,7 @@ namespace WELVAVEX.Contabilidad
                         _Eof = false;
                         Clear();
                         _Data.Tables.Add(sqlComm.Data);
-                        // ColsList keeps earlier entries because nothing clears it before loading.
+                        // The rows replace what ColsList held before.
                         Record_Load_List();
                         return true;
                     }
@@ -263,6 +261,7 @@ namespace WELVAVEX.Contabilidad
         {
             // Each row is turned into a new record through Record_Col, which also overwrites Cols
             // along the way.
+            ColsList = new List<TRegTipoAsientos>();
             foreach (DataRow Item in _Data.Tables[0].Rows)
             {
                 TRegTipoAsientos Reg = new();

@@ -71,10 +71,8 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.Equal(new[] { "Ingresos", "Otros ingresos" }, sub.ColsList.Select(s => s.Nombre).OrderBy(s => s));
             Assert.All(sub.ColsList, s => Assert.Equal(4, s.Tipo));
 
-            sub.ColsList.Clear();
             Assert.True(sub.Listar(new ParamFilter { Empresa = empresa }), sub.MsgError);
             Assert.Equal(3, sub.ColsList.Count);
-            sub.ColsList.Clear();
             Assert.True(sub.Listar(new ParamFilter { Id = ingreso, intTipo = 4 }), sub.MsgError);
             Assert.Equal(empresa, Assert.Single(sub.ColsList).Empresa);
             Assert.False(sub.Listar(new ParamFilter { Id = activo, intTipo = 4 }));
@@ -110,7 +108,6 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.Equal("", cat.MsgError);
 
             Assert.True(cat.TieneHijosCuenta(empresa, ruta), cat.MsgError);
-            cat.ColsList.Clear();
             Assert.True(cat.ListarHijosCuenta(empresa, "1"), cat.MsgError);
             Assert.Equal(new[] { "1", "1-01" }, cat.ColsList.Select(c => c.Cuenta).OrderBy(c => c));
 
@@ -123,7 +120,6 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(cat.ModificarCatTipo(), cat.MsgError);
             cat.Cols = new TRegCatalogo { Empresa = empresa, ID = hijo.ID, Nombre = "Caja", Estado = 0, CuentaSAP = "SAP-CAJA", Tipo = 9, Usuario_Modifica = "eva" };
             Assert.True(cat.ModificarCatTipo(), cat.MsgError);
-            cat.ColsList.Clear();
             Assert.True(cat.Listar(new ParamFilter { Empresa = empresa, TipoDoc = 7 }), cat.MsgError);
             Assert.Equal(2, cat.ColsList.Count);
             var caja = cat.ColsList.Single(c => c.ID == hijo.ID);
@@ -131,7 +127,6 @@ namespace WELVAVEX.Contabilidad.Tests
 
             cat.Cols = new TRegCatalogo { Empresa = empresa, ID = padre.ID, Usuario_Modifica = "leo" };
             Assert.True(cat.ModificarUsuario(), cat.MsgError);
-            cat.ColsList.Clear();
             Assert.True(cat.Listar(new ParamFilter { Empresa = empresa, Cuenta = "1" }), cat.MsgError);
             Assert.Equal(("leo", "Cuenta 1", 1500m), (cat.ColsList[0].Usuario_Modifica, cat.ColsList[0].Nombre, cat.ColsList[0].Saldo_00));
 
@@ -163,7 +158,6 @@ namespace WELVAVEX.Contabilidad.Tests
             // Changing the type of branch 1-01 leaves its parent, branch 2 and the other company alone.
             cat.Cols = new TRegCatalogo { Empresa = empresa, Cuenta = "1-01", Tipo = 3, CambiaTipo = true };
             Assert.True(cat.ModificarCatTipo(), cat.MsgError);
-            cat.ColsList.Clear();
             Assert.True(cat.Listar(new ParamFilter { Empresa = empresa, TipoDoc = 3 }), cat.MsgError);
             Assert.Equal(new[] { "1-01", "1-01-001" }, cat.ColsList.Select(c => c.Cuenta).OrderBy(c => c));
             cat.Cols = new TRegCatalogo { Empresa = empresa + 1, Cuenta = "1-01" };
@@ -277,10 +271,8 @@ namespace WELVAVEX.Contabilidad.Tests
             par.Cols.RepAsientos = "asientos2.rpt";
             par.Cols.EstadAsienInterface = 3;
             Assert.True(par.Modificar(), par.MsgError);
-            tipos.ColsList.Clear();
             Assert.True(tipos.Listar(new ParamFilter { Id = id }), tipos.MsgError);
             Assert.Equal(("DIARIO", false, "luis"), (tipos.ColsList[0].Nombre, tipos.ColsList[0].Mensual, tipos.ColsList[0].Usuario_Modifica));
-            par.ColsList.Clear();
             Assert.True(par.Listar(new ParamFilter { Empresa = empresa, TipoDoc = id }), par.MsgError);
             Assert.Equal((3, "asientos2.rpt"), (par.ColsList[0].EstadAsienInterface, par.ColsList[0].RepAsientos));
 
@@ -344,18 +336,15 @@ namespace WELVAVEX.Contabilidad.Tests
 
             Assert.True(res.Listar(new ParamFilter { Empresa = empresa, Usuario_Id = 5, Rol_Id = 1 }), res.MsgError);
             Assert.Equal(3, res.ColsList.Count);
-            res.ColsList.Clear();
             Assert.True(res.Listar(new ParamFilter { Empresa = empresa, Cuenta = caja.ID.ToString() }), res.MsgError);
             Assert.Equal(3, res.ColsList.Count);
             Assert.False(res.Listar(new ParamFilter { Empresa = empresa, Cuenta = "1-01" }));   // Cuenta is an account ID here
             Assert.NotEqual("", res.MsgError);
 
             // One row per role, with the account's code under Nombre; an ID without an account gives none.
-            res.ColsList.Clear();
             Assert.True(res.ListarRestricciones(empresa, 5, caja.ID), res.MsgError);
             Assert.Equal(new short[] { 1, 2 }, res.ColsList.Select(r => r.Rol_Id).OrderBy(r => r));
             Assert.All(res.ColsList, r => Assert.Equal("1-01", r.Nombre));
-            res.ColsList.Clear();
             Assert.True(res.ListarRestricciones(empresa, 5, 999999), res.MsgError);
             Assert.Null(Assert.Single(res.ColsList).Nombre);
             Assert.False(res.ListarRestricciones(empresa, 7, caja.ID));
@@ -363,7 +352,6 @@ namespace WELVAVEX.Contabilidad.Tests
             res.Cols = new TRegCatalogoRestriccionFAS { Empresa = empresa, Usuario_Id = 5, Rol_Id = 2, Cuenta = caja.ID };
             Assert.True(res.Eliminar(), res.MsgError);
             Assert.False(res.ListKey());
-            res.ColsList.Clear();
             Assert.True(res.ListarRestricciones(empresa, 5, caja.ID), res.MsgError);
             Assert.Equal(1, Assert.Single(res.ColsList).Rol_Id);
         }
