@@ -156,7 +156,7 @@ namespace WELVAVEX.Contabilidad
                     }
 
                     Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                    MsgError = sqlQuery.MSG_Error;
+                    MsgError = "No hay datos por mostrar";
                     return false;
                 }
 
@@ -352,7 +352,7 @@ namespace WELVAVEX.Contabilidad
                         _Eof = false;
                         this.Clear();
                         _Data.Tables.Add(sqlTable.Data);
-                        // Rows are added onto whatever ColsList already holds.
+                        // The rows replace what ColsList held before.
                         Record_Load_List();
                         return true;
                     }
@@ -376,7 +376,7 @@ namespace WELVAVEX.Contabilidad
         /// Builds a three-part comparison for a single company, account and period: actual amounts
         /// ("Monto", Orden 1), budget ("Presupuesto", Orden 2) and their difference ("Diferencia",
         /// Orden 3). The rows come back sorted by Orden, so callers can rely on that order when
-        /// they read ColsList. Each row is appended to ColsList through Record_Load_List. The
+        /// they read ColsList. The rows replace ColsList through Record_Load_List. The
         /// Columna text ends up in ColumnaNombre, and Total in Total.
         /// </summary>
         public Boolean ListarTablaSaldos(ParamFilter pParam)
@@ -511,6 +511,7 @@ namespace WELVAVEX.Contabilidad
         // Metodo privado para colocar los registros a la lista de columnas
         private void Record_Load_List()
         {
+            ColsList = new List<TRegCatalogoHist>();
             foreach (DataRow dr in _Data.Tables[0].Rows)
             {
                 var Reg = new TRegCatalogoHist();

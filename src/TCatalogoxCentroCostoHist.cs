@@ -169,10 +169,8 @@ namespace WELVAVEX.Contabilidad
                         Record_Load();
                         return true;
                     }
-                    // When the query succeeds but returns nothing, MsgError takes Query.MSG_Error,
-                    // which can be empty, while the "not found" text goes only to Save_Msg.
                     Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                    this.MsgError = Query.MSG_Error;
+                    this.MsgError = "No hay datos por mostrar";
                     return false;
                 }
 
@@ -364,8 +362,7 @@ namespace WELVAVEX.Contabilidad
                     if (Query.RowCount > 0)
                     {
                         this._Eof = false;
-                        // ColsList is not cleared here, so calling Listar again appends the new
-                        // rows to those of the previous call.
+                        // The rows replace what ColsList held before.
                         Clear();
                         this._Data.Tables.Add(Query.Data);
                         Record_Load_List();
@@ -392,6 +389,7 @@ namespace WELVAVEX.Contabilidad
         /// </summary>
         void Record_Load_List()
         {
+            ColsList = new List<TRegCatalogoxCentroCostoHist>();
             foreach (DataRow item in this._Data.Tables[0].Rows)
             {
                 TRegCatalogoxCentroCostoHist Reg = new TRegCatalogoxCentroCostoHist();

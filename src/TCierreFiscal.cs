@@ -88,8 +88,7 @@ namespace WELVAVEX.Contabilidad
         }
         /// <summary>
         /// Loads the row matching the key in Cols and replaces Cols with it. On a miss, the logged
-        /// message is the fixed "not found" text, but MsgError takes the query's own error text,
-        /// which may be empty.
+        /// message is the fixed "not found" text, and MsgError says there is no data.
         /// </summary>
         public bool ListKey()
         {
@@ -120,7 +119,7 @@ namespace WELVAVEX.Contabilidad
                         return true;
                     }
                     Metodos.Save_Msg(this,"No se encontró el registro","ListKey");
-                    MsgError = lxsQuery.MSG_Error;
+                    MsgError = "No hay datos por mostrar";
                     return false;
                 }
                 Metodos.Save_Msg(this,lxsQuery.MSG_Error,"ListKey");
@@ -284,11 +283,11 @@ namespace WELVAVEX.Contabilidad
             }
         }
         /// <summary>
-        /// Appends to ColsList without clearing it first, so calling Listar repeatedly on one
-        /// instance piles up results.
+        /// Replaces ColsList with the rows, so each Listar holds only its own result.
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList = new List<TRegCierreFiscal>();
             foreach (DataRow dr in _Data.Tables[0].Rows)
             {
                 TRegCierreFiscal lxsNewCol = new TRegCierreFiscal();

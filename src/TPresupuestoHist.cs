@@ -189,10 +189,8 @@ public class TPresupuestoHist : TManagerTable
                 }
                 else
                 {
-                    // The logged text reports that the record was not found, while MsgError is
-                    // copied from the query.
                     Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                    MsgError = SQLSelect.MSG_Error;
+                    MsgError = "No hay datos por mostrar";
                     return false;
                 }
             }
@@ -404,7 +402,7 @@ public class TPresupuestoHist : TManagerTable
                     _Eof = false;
                     Clear();
                     _Data.Tables.Add(SQLSelect.Data);
-                    // The rows are appended to ColsList. Entries already in the list stay.
+                    // The rows replace what ColsList held before.
                     Record_Load_List();
                     return true;
                 }
@@ -435,6 +433,7 @@ public class TPresupuestoHist : TManagerTable
     /// </summary>
     private void Record_Load_List()
     {
+        ColsList = new List<TRegPresupuestoHist>();
         //Recorriendo los registos
         foreach (DataRow Item in _Data.Tables[0].Rows)
         {

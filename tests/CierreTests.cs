@@ -64,6 +64,8 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.Equal(new[] { (ventas, -1500.25m, 1500.25m), (gastos, 400m, -400m) },
                          cierre.ColsList.OrderBy(c => c.cuenta).Select(c => (c.cuenta, c.Monto1, c.Monto2)));
             decimal utilidad = cierre.ColsList.Sum(c => c.Monto1);
+            Assert.True(cierre.Listar(new ParamFilter { Empresa = empresa, CtaContable = ventas }), cierre.MsgError);
+            Assert.Equal(ventas, Assert.Single(cierre.ColsList).cuenta);                            // a second listing replaces the first
 
             // The new year: months into the opening balance, income and expense to zero, the profit to equity.
             var porCentro = new TCatalogoXCentroCosto(Db.Conexion());
@@ -241,7 +243,8 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.Equal((6m, 110m, 0m, ajuste), (hist.Cols.Saldo_00, hist.Cols.Saldo_01, hist.Cols.Saldo_12, hist.Cols.Fecha_Actualizacion));
             Assert.True(hist.Listar(new ParamFilter { Empresa = empresa }), hist.MsgError);
             Assert.Equal(2, hist.ColsList.Count);
-            Assert.True(new TCatalogoHist(Db.Conexion()).Listar(new ParamFilter { Empresa = empresa, Cuenta = "502" }));
+            Assert.True(hist.Listar(new ParamFilter { Empresa = empresa, Cuenta = "502" }), hist.MsgError);
+            Assert.Equal(502, Assert.Single(hist.ColsList).Cuenta);                                  // a second listing replaces the first
             Assert.True(hist.Eliminar(), hist.MsgError);
             Assert.False(hist.ListKey());
             Assert.True(hist.Next_Identity() > 0, hist.MsgError);
@@ -259,6 +262,8 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.Equal((0m, 66m), (histCentro.Cols.Saldo_00, histCentro.Cols.Saldo_06));
             Assert.True(histCentro.Listar(new ParamFilter { Empresa = empresa, Centro_Costo = 10 }), histCentro.MsgError);
             Assert.Equal(10, Assert.Single(histCentro.ColsList).Centro_Costo);
+            Assert.True(histCentro.Listar(new ParamFilter { Empresa = empresa, Centro_Costo = 9 }), histCentro.MsgError);
+            Assert.Equal(9, Assert.Single(histCentro.ColsList).Centro_Costo);
             histCentro.Cols.Centro_Costo = 9;
             histCentro.Cols.InicioPeriodo = Ini;
             Assert.True(histCentro.Eliminar(), histCentro.MsgError);
@@ -279,6 +284,8 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.Equal((1300m, 7m), (histPres.Cols.Saldo_01, histPres.Cols.Saldo_12));
             Assert.True(histPres.Listar(new ParamFilter { Empresa = empresa, CtaContable = 502, Centro_Costo = 9 }), histPres.MsgError);
             Assert.Equal(1200m, Assert.Single(histPres.ColsList).Saldo_01);
+            Assert.True(histPres.Listar(new ParamFilter { Empresa = empresa, CtaContable = 501 }), histPres.MsgError);
+            Assert.Equal(1300m, Assert.Single(histPres.ColsList).Saldo_01);
             histPres.Cols = new TRegPresupuestoHist { Empresa = empresa, InicioPeriodo = Ini, FinPeriodo = Fin, Cuenta = 501, Centro_Costo = 9 };
             Assert.True(histPres.Eliminar(), histPres.MsgError);
             Assert.False(histPres.ListKey());
