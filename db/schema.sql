@@ -500,7 +500,7 @@ CREATE TABLE dbo.tipo_cambios (
     moneda              integer,
     fecha               timestamp(3),
     tipo_cambio         double precision,
-    compra              boolean NOT NULL DEFAULT false,
+    compra              double precision,
     venta               double precision,
     fecha_actualizacion timestamp(3) NOT NULL DEFAULT localtimestamp,
     PRIMARY KEY (empresa, id)

@@ -51,6 +51,10 @@ namespace WELVAVEX.Contabilidad
                 // running at the same time can read the same maximum unless the surrounding
                 // transaction serializes them.
                 long nMax = Next_Identity();
+                if (nMax == -1)
+                {
+                    return false;
+                }
                 Cols.IDAsiento = (int)nMax;
                 bool ResulValue = true;
                 TInsert Ins = new TInsert(_Transaccion.Conexion);

@@ -55,7 +55,7 @@ namespace WELVAVEX.Contabilidad
 
             // Opens its own connection from the connection string rather than using the shared
             // transaction, so the counter call runs outside any transaction the caller holds.
-            SqlConnection SqlConexion = new SqlConnection(_Transaccion.Conexion.StringDeConexion);
+            using SqlConnection SqlConexion = new SqlConnection(_Transaccion.Conexion.StringDeConexion);
             // The stored procedure's return code is the next counter value; SELECT @RC turns it
             // into a one-row result the reader can read.
             string query = "DECLARE @RC int, @Nombre varchar(25) = @pNombre " + Environment.NewLine
@@ -101,7 +101,7 @@ namespace WELVAVEX.Contabilidad
             SqlDataReader Dr;
 
 
-            SqlConnection SqlConexion = new SqlConnection(_Transaccion.Conexion.StringDeConexion);
+            using SqlConnection SqlConexion = new SqlConnection(_Transaccion.Conexion.StringDeConexion);
             // Same pattern as the general counter, but keyed by company, name and period start, so
             // each company and period has its own sequence.
             string query = "DECLARE @RC int, @Empresa int = @pEmpresa, @Nombre varchar(25) = @pNombre, @Inicio datetime = @pInicio" + Environment.NewLine

@@ -82,8 +82,7 @@ namespace WELVAVEX.Contabilidad
             }
         }
         /// <summary>
-        /// Fetches one counter by key into Cols. On a miss, MsgError takes the query's error text
-        /// rather than the logged "not found" message.
+        /// Fetches one counter by key into Cols. On a miss, MsgError says there is no data.
         /// </summary>
         public bool ListKey()
         {
@@ -111,7 +110,7 @@ namespace WELVAVEX.Contabilidad
                         return true;
                     }
                     Metodos.Save_Msg(this,"No se encontró el registro","ListKey");
-                    MsgError = lxsQuery.MSG_Error;
+                    MsgError = "No hay datos por mostrar";
                     return false;
                 }
                 Metodos.Save_Msg(this,lxsQuery.MSG_Error,"ListKey");
@@ -212,10 +211,11 @@ namespace WELVAVEX.Contabilidad
             }
         }
         /// <summary>
-        /// Appends without clearing, so results accumulate across calls to Listar.
+        /// Replaces ColsList, so each Listar holds only its own rows.
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList = new List<TRegContadores>();
             foreach (DataRow dr in _Data.Tables[0].Rows)
             {
                 TRegContadores lxsNewCol = new TRegContadores();

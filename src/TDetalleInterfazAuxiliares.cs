@@ -96,7 +96,7 @@ namespace WELVAVEX.Contabilidad
 
         /// <summary>
         /// Loads one line by its full key into Cols. Returns false if no row matches, and in that
-        /// case MsgError receives the query's error text, which may be empty.
+        /// case MsgError says there is no data.
         /// </summary>
         public bool ListKey()
         {
@@ -137,7 +137,7 @@ namespace WELVAVEX.Contabilidad
                     else
                     {
                         WELVAVEX.Mensajes.Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        MsgError = query.MSG_Error;
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }
@@ -334,8 +334,7 @@ namespace WELVAVEX.Contabilidad
                         _Eof = false;
                         Clear();
                         _Data.Tables.Add(query.Data);
-                        // Rows are appended to ColsList without clearing it first, so calling this
-                        // repeatedly on the same instance accumulates results.
+                        // The rows replace what ColsList held before.
                         Record_Load_List();
                         return true;
                     }
@@ -366,6 +365,7 @@ namespace WELVAVEX.Contabilidad
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList = new List<TRegDetalleInterfazAuxiliares>();
             foreach (DataRow tds in _Data.Tables[0].Rows)
             {
                 var vDatoD = new TRegDetalleInterfazAuxiliares();

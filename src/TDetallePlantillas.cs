@@ -211,8 +211,7 @@ namespace WELVAVEX.Contabilidad
         }
 
         /// <summary>
-        /// This replaces ColsList rather than appending to it, unlike Record_Load_List in
-        /// TDetalleInterfazAuxiliares.
+        /// This replaces ColsList with the rows.
         /// </summary>
         private void Record_Load_List()
         {

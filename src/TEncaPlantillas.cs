@@ -251,7 +251,7 @@ namespace WELVAVEX.Contabilidad
 
         /// <summary>
         /// Returns the company's recurring templates that are valid on pFecha and whose last use
-        /// also falls within their own validity range.
+        /// falls within their own validity range and before pFecha.
         /// </summary>
         public bool EncaPlantillas_ListarPlantillasRecurentesNoUsadas(int pEmpresa, DateTime pFecha)
         {
@@ -283,6 +283,8 @@ namespace WELVAVEX.Contabilidad
                 // as "20240315", so both ends of the range are inclusive of pFecha.
                 oResult.Where(new TField("A", "FechaIni"), OperadoresFiltros.MenorIgual, new TValue(string.Format("{0:yyyyMMdd}", pFecha)));
                 oResult.Where(new TField("A", "FechaFin"), OperadoresFiltros.MayorIgual, new TValue(string.Format("{0:yyyyMMdd}", pFecha)));
+                // A template last used on pFecha or later has been used already.
+                oResult.Where(new TField("A", "FechaAct"), OperadoresFiltros.Menor, new TValue(string.Format("{0:yyyyMMdd}", pFecha)));
                 oResult.Where(new TField("A", "Recurrencia"), OperadoresFiltros.Igual, new TValue(true));
                 
                 if (oResult.Open())

@@ -53,6 +53,10 @@ namespace WELVAVEX.Contabilidad
                 sqlComm.Selected(new TField("A", "Fecha_Actualizacion"));
                 sqlComm.From(new TFrom("Tipo_Cambios", "A", true));
 
+                if (pParam.Empresa > 0)
+                {
+                    sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
+                }
                 if (pParam.Moneda > 0)
                 {
                     sqlComm.Where(new TField("A", "Moneda"), OperadoresFiltros.Igual, new TValue(pParam.Moneda));
@@ -95,8 +99,13 @@ namespace WELVAVEX.Contabilidad
                         sqlComm.Selected(new TField("A", "Fecha_Actualizacion"));
                         sqlComm.From(new TFrom("Tipo_Cambios", "A", true));
                         sqlComm.OrdenBy("A", "Fecha", TipoOrden.Desc);
-                        // The Moneda filter is rebuilt because Clear removed it; without it the
-                        // fallback could return another currency's rate.
+                        // The Empresa and Moneda filters are rebuilt because Clear removed them;
+                        // without them the fallback could return another company's or
+                        // currency's rate.
+                        if (pParam.Empresa > 0)
+                        {
+                            sqlComm.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
+                        }
                         if (pParam.Moneda > 0)
                         {
                             sqlComm.Where(new TField("A", "Moneda"), OperadoresFiltros.Igual, new TValue(pParam.Moneda));
@@ -144,6 +153,7 @@ namespace WELVAVEX.Contabilidad
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList = new List<TRegTipoCambio>();
             foreach (DataRow Item in _Data.Tables[0].Rows)
             {
                 TRegTipoCambio Reg = new();
@@ -162,13 +172,12 @@ namespace WELVAVEX.Contabilidad
         }
         private TRegTipoCambio Record_Col(System.Data.DataRow pItem)
         {
-            // Empresa is selected by the query but not copied into the record, and the compra
-            // column is read as a bool.
+            // Empresa is selected by the query but not copied into the record.
             Cols = new TRegTipoCambio();
             Cols.Moneda = pItem.Field<int>("Moneda");
             Cols.TipoCambio = pItem.Field<double>("Tipo_Cambio");
             Cols.Venta = pItem.Field<double>("Venta");
-            Cols.Compra = pItem.Field<bool>("Compra");
+            Cols.Compra = pItem.Field<double>("Compra");
             Cols.Fecha_Actualizacion = pItem.Field<DateTime>("Fecha_Actualizacion");
             Cols.Fecha = pItem.Field<DateTime>("Fecha");
 

@@ -160,7 +160,7 @@ namespace WELVAVEX.Contabilidad
                     else
                     {
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        MsgError = _Query.MSG_Error;
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }
@@ -188,8 +188,12 @@ namespace WELVAVEX.Contabilidad
                 TInsert _Insert = new TInsert(_Transaccion.Conexion);
                 // The key comes from the stored procedure, not from the table, and it overwrites
                 // any ID the caller set. Next_Identity returns -1 when the procedure fails or
-                // throws, and that value is what gets stored here.
+                // throws, with the reason in MsgError, and then nothing is stored.
                 Cols.ID = Next_Identity();
+                if (Cols.ID == -1)
+                {
+                    return false;
+                }
                 _Insert.Table = "Interfaz_Auxiliares";
                 _Insert.Into("Empresa", new TValue(Cols.Empresa));
                 _Insert.Into("ID", new TValue(Cols.ID));
@@ -303,11 +307,9 @@ namespace WELVAVEX.Contabilidad
             try
             {
                 List<TRegInterfazAuxiliares> List = new List<TRegInterfazAuxiliares>();
-                // Adds the number of days in pFecha's month, so when pFecha is the first of a
-                // month the result is the first of the next month. For example, the first of a
-                // 31-day month plus 31 days lands on the first of the following month, and the
-                // strict "Menor" filter below then covers every day of the interface's month.
-                pFecha = pFecha.AddDays(DateTime.DaysInMonth(pFecha.Year, pFecha.Month)); //Se obtiene la fecha del final del mes de la interfaz
+                // The first of the next month, whatever day of the month pFecha is, so the
+                // strict "Menor" filter below covers every day of the interface's month.
+                pFecha = new DateTime(pFecha.Year, pFecha.Month, 1).AddMonths(1); //Se obtiene la fecha del final del mes de la interfaz
 
                 TQuery _Query = new TQuery(_Transaccion.Conexion);
 
@@ -358,11 +360,11 @@ namespace WELVAVEX.Contabilidad
         }
 
         /// <summary>
-        /// Rows are appended to ColsList without clearing it first, so repeated calls to Listar on
-        /// the same instance accumulate records. TMesesCerrados replaces its list instead.
+        /// Replaces ColsList with the rows, as TMesesCerrados does.
         /// </summary>
         private void Record_Load_List() 
         {
+            ColsList = new List<TRegInterfazAuxiliares>();
             foreach (DataRow row in _Data.Tables[0].Rows)
             {
                 // This loop variable shadows the Cols property. Record_Col still overwrites the
@@ -616,7 +618,7 @@ namespace WELVAVEX.Contabilidad
                     else
                     {
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        MsgError = _Query.MSG_Error;
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }

@@ -25,6 +25,8 @@ namespace WELVAVEX.Contabilidad.Tests
 
             Assert.True(cont.Listar(new ParamFilter { Empresa = empresa, FechaDesde = inicio, Nombre = "FACTURAS" }), cont.MsgError);
             Assert.Single(cont.ColsList);
+            Assert.True(cont.Listar(new ParamFilter { Empresa = empresa }), cont.MsgError);
+            Assert.Single(cont.ColsList);                       // a second listing replaces the first
             Assert.False(new TContadores(Db.Conexion()).Listar(new ParamFilter { Empresa = empresa, FechaDesde = new DateTime(2025, 1, 1) }));
 
             Assert.True(cont.Eliminar(), cont.MsgError);
@@ -56,18 +58,19 @@ namespace WELVAVEX.Contabilidad.Tests
         public void El_tipo_de_cambio_de_una_fecha_o_el_ultimo()
         {
             int moneda = Db.NuevaEmpresa();
+            // The same currency in another company, on the same day and later.
             Db.Valor("insert into tipo_cambios (empresa, id, moneda, fecha, tipo_cambio, compra, venta) values " +
-                     "($1, 41, $1, '2024-03-04 10:00', 500.5, true, 510.25), ($1, 42, $1, '2024-03-05 14:00', 501, false, 511)", moneda);
+                     "($1, 41, $1, '2024-03-04 10:00', 500.5, 495.75, 510.25), ($1, 42, $1, '2024-03-05 14:00', 501, 496, 511), " +
+                     "(-$1, 41, $1, '2024-03-04 09:00', 600, 590, 610), (-$1, 42, $1, '2024-03-06 09:00', 601, 591, 611)", moneda);
             var tc = new TTipoCambio(Db.Conexion());
-            Assert.True(tc.Listar(new ParamFilter { Moneda = moneda, Fecha = new DateTime(2024, 3, 4) }), tc.MsgError);
+            Assert.True(tc.Listar(new ParamFilter { Empresa = moneda, Moneda = moneda, Fecha = new DateTime(2024, 3, 4) }), tc.MsgError);
             Assert.Equal(500.5, Assert.Single(tc.ColsList).TipoCambio);
-            Assert.True(tc.ColsList[0].Compra);
+            Assert.Equal((495.75, 510.25), (tc.ColsList[0].Compra, tc.ColsList[0].Venta));
 
-            tc.ColsList.Clear();
-            Assert.True(tc.Listar(new ParamFilter { Moneda = moneda, Fecha = new DateTime(2024, 6, 1) }), tc.MsgError);
+            Assert.True(tc.Listar(new ParamFilter { Empresa = moneda, Moneda = moneda, Fecha = new DateTime(2024, 6, 1) }), tc.MsgError);
             Assert.Equal(new DateTime(2024, 3, 5, 14, 0, 0), Assert.Single(tc.ColsList).Fecha);
 
-            Assert.False(tc.Listar(new ParamFilter { Moneda = moneda + 100000, Fecha = new DateTime(2024, 6, 1) }));
+            Assert.False(tc.Listar(new ParamFilter { Empresa = moneda, Moneda = moneda + 100000, Fecha = new DateTime(2024, 6, 1) }));
             Assert.Equal("No hay datos por mostrar", tc.MsgError);
 
             tc.Cols.Empresa = moneda;

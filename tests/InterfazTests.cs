@@ -162,6 +162,8 @@ namespace WELVAVEX.Contabilidad.Tests
             var enc = new TInterfazAuxiliares(Db.Conexion());
             Assert.True(enc.ObtenerTotalAsientosInterfaz(empresa, new DateTime(2024, 3, 1)), enc.MsgError);
             Assert.Equal(2, enc.Cols.Total);
+            Assert.True(enc.ObtenerTotalAsientosInterfaz(empresa, new DateTime(2024, 3, 15)), enc.MsgError);
+            Assert.Equal(2, enc.Cols.Total);                    // a mid-month date still ends at the month's end
             Assert.True(enc.ObtenerTotalAsientosInterfaz(empresa, new DateTime(2024, 1, 1)), enc.MsgError);
             Assert.Equal(0, enc.Cols.Total);                    // a zero count is still a row
         }
@@ -189,7 +191,6 @@ namespace WELVAVEX.Contabilidad.Tests
             var lista = new TDetalleInterfazAuxiliares(Db.Conexion());
             Assert.True(lista.Listar(new ParamFilter { Empresa = empresa, Id = 30, Descripcion = "Salarios", Centro_Costo = 3, TipoDoc = 1 }), lista.MsgError);
             Assert.Equal(1, Assert.Single(lista.ColsList).Linea);
-            lista.ColsList.Clear();
             Assert.True(lista.Listar(new ParamFilter { Empresa = empresa, CtaContable = 500 }), lista.MsgError);
             Assert.Equal(2, Assert.Single(lista.ColsList).Linea);
             Assert.False(lista.Listar(new ParamFilter { Empresa = empresa, Id = 31 }));

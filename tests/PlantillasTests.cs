@@ -162,7 +162,7 @@ namespace WELVAVEX.Contabilidad.Tests
             var ene = new DateTime(2024, 1, 1);
             var dic = new DateTime(2024, 12, 31);
             int vigente = NuevaPlantilla(empresa, "Vigente", 3, true, ene, dic, new DateTime(2024, 2, 29)).Cols.ID;
-            int hastaHoy = NuevaPlantilla(empresa, "Hasta el 15", 3, true, ene, new DateTime(2024, 3, 15), new DateTime(2024, 3, 15)).Cols.ID;
+            NuevaPlantilla(empresa, "Hasta el 15", 3, true, ene, new DateTime(2024, 3, 15), new DateTime(2024, 3, 15));
             NuevaPlantilla(empresa, "Sin uso", 3, true, ene, dic);                                   // FechaAct NULL
             NuevaPlantilla(empresa, "No recurrente", 3, false, ene, dic, new DateTime(2024, 2, 29));
             NuevaPlantilla(empresa, "Desde abril", 3, true, new DateTime(2024, 4, 1), dic, new DateTime(2024, 4, 30));
@@ -173,12 +173,12 @@ namespace WELVAVEX.Contabilidad.Tests
 
             var enca = new TEncaPlantillas(Db.Conexion());
             Assert.True(enca.EncaPlantillas_ListarPlantillasRecurentesNoUsadas(empresa, new DateTime(2024, 3, 15, 18, 0, 0)), enca.MsgError);
-            Assert.Equal(new[] { vigente, hastaHoy }.OrderBy(x => x), enca.ColsList.Select(p => p.ID).OrderBy(x => x));
+            Assert.Equal(vigente, Assert.Single(enca.ColsList).ID);   // "Hasta el 15" was already used on the 15th
             Assert.All(enca.ColsList, p => Assert.True(p.Recurrencia));
 
             Assert.False(enca.EncaPlantillas_ListarPlantillasRecurentesNoUsadas(empresa, new DateTime(2025, 1, 1)));
             Assert.Equal("No hay datos por mostrar", enca.MsgError);
-            Assert.Equal(2, enca.ColsList.Count);               // an empty result keeps the earlier list
+            Assert.Single(enca.ColsList);                       // an empty result keeps the earlier list
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace WELVAVEX.Contabilidad
         public int Moneda { get; set; }
         public DateTime Fecha { get; set; }
         public double TipoCambio { get; set; }
-        public bool Compra { get; set; }
+        public double Compra { get; set; }
         public double Venta { get; set; }
         public DateTime Fecha_Actualizacion { get; set; }
     }
