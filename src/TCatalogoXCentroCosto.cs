@@ -363,7 +363,7 @@ namespace WELVAVEX.Contabilidad
 					else
 					{
 						WELVAVEX.Mensajes.Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-						MsgError = query.MSG_Error;
+						MsgError = "No hay datos por mostrar";
 						return false;
 					}
 				}
@@ -548,6 +548,7 @@ namespace WELVAVEX.Contabilidad
 		{
 			// Reads the result table at index 0, which Clear followed by Tables.Add in Listar
 			// leaves as this query's result.
+			ColsList = new List<TRegCatalogoXCentroCosto>();
 			foreach (DataRow item in _Data.Tables[0].Rows)
 			{
 				var read = new TRegCatalogoXCentroCosto();

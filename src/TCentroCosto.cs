@@ -599,11 +599,11 @@ namespace WELVAVEX.Contabilidad
             }
         }
         /// <summary>
-        /// Rows are appended to ColsList and the list is never cleared here. Calling a listing
-        /// method twice on the same instance accumulates rows from both calls.
+        /// Replaces ColsList with the rows, so a listing holds only its own rows.
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList = new List<TRegCentroCosto>();
             foreach (System.Data.DataRow Item in _Data.Tables[0].Rows)
             {
                 TRegCentroCosto vCol = new TRegCentroCosto();

@@ -141,10 +141,8 @@ namespace WELVAVEX.Contabilidad
                     }
                     else
                     {
-                        // With no match, the log gets a fixed message while MsgError takes the
-                        // query's own message.
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        MsgError = vQuery.MSG_Error;
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }
@@ -252,8 +250,7 @@ namespace WELVAVEX.Contabilidad
                         //Datatable
                         Clear();
                         _Data.Tables.Add(vQuery.Data);
-                        // Matching rows are appended to ColsList. Nothing in this method empties
-                        // ColsList beforehand.
+                        // The matching rows replace what ColsList held before.
                         Record_Load_List();
                         return true;
                     }
@@ -280,10 +277,11 @@ namespace WELVAVEX.Contabilidad
 
         #region Ayudas Tabla
         /// <summary>
-        /// Converts every row of the first table in _Data and adds it to ColsList in row order.
+        /// Converts every row of the first table in _Data and puts it in a new ColsList in row order.
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList = new List<TRegCentrosCost>();
             foreach (DataRow vItem in _Data.Tables[0].Rows)
             {
                 TRegCentrosCost vClase = new TRegCentrosCost();

@@ -134,10 +134,8 @@ namespace WELVAVEX.Contabilidad
                     }
                     else
                     {
-                        // When no row is found, the log gets a fixed message and MsgError takes
-                        // the query's message.
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        MsgError = vQuery.MSG_Error;
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }
@@ -237,8 +235,7 @@ namespace WELVAVEX.Contabilidad
                         //Datatable
                         Clear();
                         _Data.Tables.Add(vQuery.Data);
-                        // Matching rows are appended to ColsList, which this method does not empty
-                        // beforehand.
+                        // The matching rows replace what ColsList held before.
                         Record_Load_List();
                         return true;
                     }
@@ -269,6 +266,7 @@ namespace WELVAVEX.Contabilidad
         /// </summary>
         private void Record_Load_List()
         {
+            ColsList = new List<TRegCentrosUtilidad>();
             foreach (DataRow vItem in _Data.Tables[0].Rows)
             {
                 TRegCentrosUtilidad vClase = new TRegCentrosUtilidad();

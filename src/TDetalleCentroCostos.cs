@@ -21,8 +21,7 @@ namespace WELVAVEX.Contabilidad
         public TRegDetalleCentroCostos Cols { get; set; }
 
         /// <summary>
-        /// Rows loaded by Listar. Nothing here clears the list, so a second Listar on the same
-        /// instance appends to the rows already held.
+        /// Rows loaded by Listar; each Listar replaces them.
         /// </summary>
         public List<TRegDetalleCentroCostos> ColsList { get; set; }
 
@@ -129,9 +128,7 @@ namespace WELVAVEX.Contabilidad
                     else
                     {
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        // With no row found the query did not fail, so MsgError takes the query's
-                        // error text, not the "not found" text that was logged.
-                        MsgError = _Consulta.MSG_Error;
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }
@@ -239,11 +236,12 @@ namespace WELVAVEX.Contabilidad
         }
 
         /// <summary>
-        /// Appends one record per row. Record_Col also replaces Cols, so Cols is left holding the
-        /// last row.
+        /// Replaces ColsList with one record per row. Record_Col also replaces Cols, so Cols is
+        /// left holding the last row.
         /// </summary>
         private void Record_Load_List()
         {
+            this.ColsList = new List<TRegDetalleCentroCostos>();
             foreach (System.Data.DataRow _Item in _Data.Tables[0].Rows)
             {
                 // This instance is discarded; Record_Col returns the object it builds itself.

@@ -20,8 +20,7 @@ namespace WELVAVEX.Contabilidad
         public TRegDetalleCentroUtilidad Cols { get; set; }
 
         /// <summary>
-        /// Rows loaded by Listar. The list is never cleared here, so repeated calls accumulate
-        /// rows.
+        /// Rows loaded by Listar; each Listar replaces them.
         /// </summary>
         public List<TRegDetalleCentroUtilidad> ColsList { get; set; }
 
@@ -130,9 +129,7 @@ namespace WELVAVEX.Contabilidad
                     else
                     {
                         Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                        // The query succeeded, so MSG_Error may not describe the missing row; the
-                        // "not found" text goes only to the log.
-                        MsgError = _Consulta.MSG_Error;
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }
@@ -247,6 +244,7 @@ namespace WELVAVEX.Contabilidad
         /// </summary>
         private void Record_Load_List()
         {
+            this.ColsList = new List<TRegDetalleCentroUtilidad>();
             foreach (System.Data.DataRow _Item in _Data.Tables[0].Rows)
             {
                 var _Registro = new TRegDetalleCentroUtilidad();

@@ -239,7 +239,7 @@ namespace WELVAVEX.Contabilidad
         }
 
         /// <summary>
-        /// Replaces ColsList rather than appending, unlike the center classes. Cols is left holding
+        /// Replaces ColsList with the rows. Cols is left holding
         /// the last row.
         /// </summary>
         private void Record_Load_List()

@@ -93,8 +93,9 @@ namespace WELVAVEX.Contabilidad
                 
                   Com.SetValue("Cargado", new TValue(Cols.Cargado) );
                 
-                // The rows to change are chosen by Cuenta and Centro_Costo; every other column in
-                // Cols is written as a new value.
+                // The row to change is chosen by Empresa, Cuenta and Centro_Costo; every other
+                // column in Cols is written as a new value.
+                Com.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue( Cols.Empresa ));
                 Com.Where(new TField("Cuenta"), OperadoresFiltros.Igual, new TValue( Cols.Cuenta ));
                 Com.Where(new TField("Centro_Costo"), OperadoresFiltros.Igual, new TValue( Cols.Centro_Costo ));
   
@@ -223,7 +224,7 @@ namespace WELVAVEX.Contabilidad
                     else
                     {
                         Metodos.Save_Msg(this, "No se encontró el registro" , "ListKey");
-                        MsgError = Cmd.MSG_Error; 
+                        MsgError = "No hay datos por mostrar";
                         return false;
                     }
                 }
@@ -405,8 +406,8 @@ namespace WELVAVEX.Contabilidad
         /// </summary>
         private void Record_Load_List()
         {
-            // Rows are appended to ColsList in the order the query returns them. ColsList is not
-            // reset here, so anything already in it stays ahead of the new rows.
+            // ColsList is replaced by the rows, in the order the query returns them.
+            ColsList = new List<TRegPresupuesto>();
             foreach (DataRow Item in  _Data.Tables[0].Rows) 
             {                
                var Reg = new TRegPresupuesto(); 

@@ -144,10 +144,8 @@ public class TSAPDimensiones : TManagerTable
                 }
                 else
                 {
-                    // The logged text reports that the record was not found, while MsgError is
-                    // copied from the query.
                     Metodos.Save_Msg(this, "No se encontró el registro", "ListKey");
-                    MsgError = SQLSelect.MSG_Error;
+                    MsgError = "No hay datos por mostrar";
                     return false;
                 }
             }
@@ -242,7 +240,7 @@ public class TSAPDimensiones : TManagerTable
                     _Eof = false;
                     Clear();
                     _Data.Tables.Add(SQLSelect.Data);
-                    // The rows are appended to ColsList. Entries already in the list stay.
+                    // The rows replace what ColsList held before.
                     Record_Load_List();
                     return true;
                 }
@@ -273,6 +271,7 @@ public class TSAPDimensiones : TManagerTable
     /// </summary>
     private void Record_Load_List()
     {
+        ColsList = new List<TRegSAPDimensiones>();
         //Recorriendo los registos
         foreach (DataRow Item in _Data.Tables[0].Rows)
         {

@@ -53,10 +53,8 @@ namespace WELVAVEX.Contabilidad.Tests
             Centro(empresa, "200");
             Assert.True(cc.Listar(new ParamFilter { Empresa = empresa }), cc.MsgError);
             Assert.Equal(new[] { "100", "200" }, cc.ColsList.Select(c => c.Centro_Costo).OrderBy(c => c));
-            cc.ColsList.Clear();
             Assert.True(cc.Listar(new ParamFilter { Empresa = empresa, Estado = 0 }), cc.MsgError);  // Estado 0 is a real filter
             Assert.Equal(id, Assert.Single(cc.ColsList).ID);
-            cc.ColsList.Clear();
             Assert.True(cc.Listar(new ParamFilter { Empresa = empresa, Centro_Costo = 200, Nombre = "Centro 200" }), cc.MsgError);
             Assert.Equal("200", Assert.Single(cc.ColsList).Centro_Costo);
             Assert.False(cc.Listar(new ParamFilter { Empresa = empresa, Id = id, Centro_Costo = 200 }));
@@ -100,7 +98,6 @@ namespace WELVAVEX.Contabilidad.Tests
 
             Assert.True(dim.Listar(new ParamFilter { Empresa = empresa }), dim.MsgError);
             Assert.Equal(2, dim.ColsList.Count);
-            dim.ColsList.Clear();
             Assert.True(dim.Listar(new ParamFilter { Empresa = empresa, Id = 1 }), dim.MsgError);
             Assert.Equal(("Depto", false), (Assert.Single(dim.ColsList).Dimension_Nombre, dim.ColsList[0].Dimension_Activa));
 
@@ -137,7 +134,6 @@ namespace WELVAVEX.Contabilidad.Tests
 
             Assert.True(cxc.Listar(new ParamFilter { Empresa = empresa }), cxc.MsgError);
             Assert.Equal(3, cxc.ColsList.Count);
-            cxc.ColsList.Clear();
             Assert.True(cxc.Listar(new ParamFilter { Empresa = empresa, Id = hija, Centro_Costo = centro2, EstadoDoc = "1" }), cxc.MsgError);
             Assert.Single(cxc.ColsList);
             Assert.False(cxc.Listar(new ParamFilter { Empresa = empresa, EstadoDoc = "0" }));
@@ -159,12 +155,10 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(cxc.Modificar(), cxc.MsgError);
             Assert.True(cxc.ListKey(), cxc.MsgError);
             Assert.Equal((10m, 2.5m, "0"), (cxc.Cols.Saldo_00, cxc.Cols.Saldo_12, cxc.Cols.Estado));
-            cc1.ColsList.Clear();
             Assert.True(cc1.Listar_CXCC(new ParamFilter { Empresa = empresa, Id = hija }), cc1.MsgError);
             Assert.Equal(centro, Assert.Single(cc1.ColsList).ID);
 
             // Every link row of the company, shaped as cost-centre records (the mended Estado cast).
-            cc1.ColsList.Clear();
             Assert.True(cc1.Listar_CXCCXE(new ParamFilter { Empresa = empresa }), cc1.MsgError);
             Assert.Equal(3, cc1.ColsList.Count);
             var fila = cc1.ColsList.Single(c => c.ID == hija && c.Centro_Costo == centro2.ToString());
@@ -183,7 +177,6 @@ namespace WELVAVEX.Contabilidad.Tests
             cxc.Cols = new TRegCatalogoXCentroCosto { Empresa = empresa, ID = padre, Centro_Costo = centro2 };
             Assert.True(cxc.GuardarSP(), cxc.MsgError);
             Assert.True(cxc.EliminarXCuenta(), cxc.MsgError);  // both centres of the parent account
-            cxc.ColsList.Clear();
             Assert.True(cxc.Listar(new ParamFilter { Empresa = empresa }), cxc.MsgError);
             Assert.Equal((hija, centro2), (Assert.Single(cxc.ColsList).ID, cxc.ColsList[0].Centro_Costo));
         }
@@ -247,7 +240,6 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(grupo.Modificar(), grupo.MsgError);
             Assert.True(grupo.Listar(new ParamFilter { Empresa = empresa }), grupo.MsgError);
             Assert.Equal(2, grupo.ColsList.Count);
-            grupo.ColsList.Clear();
             Assert.True(grupo.Listar(new ParamFilter { Empresa = empresa, NumeroInt = 3, Nombre = "Planta" }), grupo.MsgError);
             Assert.Equal("Planta principal", Assert.Single(grupo.ColsList).Titulo);
             Assert.False(grupo.Listar(new ParamFilter { Id = id, Nombre = "Oficina" }));
@@ -267,7 +259,6 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.Equal(new DateTime(2024, 4, 1), det.Cols.Fecha_Actualizacion);
             Assert.True(det.Listar(new ParamFilter { Centro_Costo = id }), det.MsgError);
             Assert.Equal(new[] { c1, c2 }, det.ColsList.Select(d => d.Cuenta).OrderBy(c => c));
-            det.ColsList.Clear();
             Assert.True(det.Listar(new ParamFilter { Centro_Costo = id, CtaContable = c2 }), det.MsgError);
             Assert.Single(det.ColsList);
 
@@ -298,6 +289,8 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(grupo.Listar(new ParamFilter { Empresa = empresa, NumeroInt = 2, Nombre = "no filtra" }), grupo.MsgError);
             Assert.Equal(id, Assert.Single(grupo.ColsList).ID);
             Assert.False(grupo.Listar(new ParamFilter { Empresa = empresa, NumeroInt = 1 }));
+            Assert.True(grupo.Listar(new ParamFilter { Empresa = empresa }), grupo.MsgError);
+            Assert.Single(grupo.ColsList);                      // a second listing replaces the first
 
             int centro = Centro(empresa, "100");
             var det = new TDetalleCentroUtilidad(Db.Conexion());
@@ -313,7 +306,6 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.Equal(55, det.Cols.Porcentaje);
             Assert.True(det.Listar(new ParamFilter { Centro_Costo = id }), det.MsgError);
             Assert.Equal(95, det.ColsList.Sum(d => d.Porcentaje));
-            det.ColsList.Clear();
             Assert.True(det.Listar(new ParamFilter { Centro_Costo = id, intTipo = 2 }), det.MsgError);
             Assert.Equal(40, Assert.Single(det.ColsList).Porcentaje);
 
@@ -337,6 +329,8 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.False(pre.Guardar());  // the same key again is refused
             pre.Cols = new TRegPresupuesto { Empresa = empresa, Cuenta = cuenta, Centro_Costo = 0, Saldo_01 = 7, Fecha_Actualizacion = DateTime.Today };
             Assert.True(pre.Guardar(), pre.MsgError);
+            pre.Cols = new TRegPresupuesto { Empresa = -empresa, Cuenta = cuenta, Centro_Costo = centro, Saldo_02 = 5, Fecha_Actualizacion = DateTime.Today };
+            Assert.True(pre.Guardar(), pre.MsgError);            // the same account and centre in another company
 
             pre.Cols = new TRegPresupuesto { Empresa = empresa, Cuenta = cuenta, Centro_Costo = centro };
             Assert.True(pre.ListKey(), pre.MsgError);
@@ -346,9 +340,11 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(pre.Modificar(), pre.MsgError);
             Assert.True(pre.Listar(new ParamFilter { Empresa = empresa, CtaContable = cuenta }), pre.MsgError);
             Assert.Equal(2, pre.ColsList.Count);
-            pre.ColsList.Clear();
             Assert.True(pre.Listar(new ParamFilter { Empresa = empresa, Centro_Costo = centro }), pre.MsgError);
             Assert.Equal((200m, false), (Assert.Single(pre.ColsList).Saldo_02, pre.ColsList[0].Cargado));
+            pre.Cols = new TRegPresupuesto { Empresa = -empresa, Cuenta = cuenta, Centro_Costo = centro };
+            Assert.True(pre.ListKey(), pre.MsgError);
+            Assert.Equal(5m, pre.Cols.Saldo_02);                // Modificar left the other company's row alone
 
             pre.Cols = new TRegPresupuesto { Empresa = empresa, Cuenta = cuenta, Centro_Costo = centro };
             Assert.True(pre.Eliminar(), pre.MsgError);
@@ -377,7 +373,6 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.All(cat.ColsList, c => Assert.Equal(cuenta, c.ID));
 
             // Another cost centre has no budget: the budget row reads zero and the difference is the amount.
-            cat.ColsList.Clear();
             Assert.True(cat.ListarTablaSaldos(new ParamFilter { Empresa = empresa, CtaContable = cuenta, Centro_Costo = centro + 1 }), cat.MsgError);
             Assert.Equal((0m, 1050m), (cat.ColsList[1].Total, cat.ColsList[2].Total));
 
