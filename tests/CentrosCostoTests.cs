@@ -74,7 +74,7 @@ namespace WELVAVEX.Contabilidad.Tests
             var otro = new TCentroCosto(Db.Conexion());
             int n = otro.Next_Identity();
             Assert.True(n > 0, otro.MsgError);
-            Assert.True(new TCentroCosto(Db.Conexion()).Next_Identity() > n);
+            Assert.True(otro.Next_Identity() > n);              // a second call on the same instance
         }
 
         [Fact]
@@ -107,6 +107,7 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.False(dim.Listar(new ParamFilter { Empresa = empresa, Id = 1 }));
             Assert.Equal("No hay datos por mostrar", dim.MsgError);
             Assert.True(dim.Next_Identity() > 0, dim.MsgError);
+            Assert.True(dim.Next_Identity() > 0, dim.MsgError);   // a second call on the same instance
         }
 
         [Fact]
@@ -230,7 +231,9 @@ namespace WELVAVEX.Contabilidad.Tests
             grupo.Cols = new TRegCentrosCost { ID = id, Empresa = empresa, Numero = 3, Nombre = "Planta", Titulo = "Costos de planta", Descripcion = "Centros de la planta", Fecha_Actualizacion = new DateTime(2024, 3, 5), Usuario_Modifica = "ana" };
             Assert.True(grupo.Guardar(), grupo.MsgError);
             Assert.False(grupo.Guardar());  // the same ID again is refused
-            grupo.Cols = new TRegCentrosCost { ID = new TCentrosCost(Db.Conexion()).Next_Identity(), Empresa = empresa, Numero = 4, Nombre = "Oficina", Fecha_Actualizacion = DateTime.Today };
+            int oficina = grupo.Next_Identity();
+            Assert.True(oficina > id);                          // a second call on the same instance
+            grupo.Cols = new TRegCentrosCost { ID = oficina, Empresa = empresa, Numero = 4, Nombre = "Oficina", Fecha_Actualizacion = DateTime.Today };
             Assert.True(grupo.Guardar(), grupo.MsgError);
 
             grupo.Cols = new TRegCentrosCost { ID = id };
@@ -266,6 +269,7 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(det.Eliminar(), det.MsgError);
             Assert.False(det.ListKey());
             Assert.True(det.Next_Identity() > 0, det.MsgError);
+            Assert.True(det.Next_Identity() > 0, det.MsgError);   // a second call on the same instance
             grupo.Cols = new TRegCentrosCost { ID = id };
             Assert.True(grupo.Eliminar(), grupo.MsgError);
             Assert.False(grupo.ListKey());
@@ -280,6 +284,7 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(id > 0, grupo.MsgError);
             grupo.Cols = new TRegCentrosUtilidad { ID = id, Empresa = empresa, Numero = 1, Nombre = "Tienda", Titulo = "Utilidad de la tienda", Descripcion = "", Fecha_Actualizacion = new DateTime(2024, 3, 5), Usuario_Modifica = "ana" };
             Assert.True(grupo.Guardar(), grupo.MsgError);
+            Assert.True(grupo.Next_Identity() > id);            // a second call on the same instance
             Assert.False(grupo.Guardar());
             grupo.Cols = new TRegCentrosUtilidad { ID = id };
             Assert.True(grupo.ListKey(), grupo.MsgError);
@@ -312,6 +317,7 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(det.Eliminar(), det.MsgError);  // Cols holds the listed row
             Assert.False(det.Listar(new ParamFilter { Centro_Costo = id, intTipo = 2 }));
             Assert.True(det.Next_Identity() > 0, det.MsgError);
+            Assert.True(det.Next_Identity() > 0, det.MsgError);   // a second call on the same instance
             grupo.Cols = new TRegCentrosUtilidad { ID = id };
             Assert.True(grupo.Eliminar(), grupo.MsgError);
             Assert.False(grupo.ListKey());
@@ -352,6 +358,7 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.False(pre.Listar(new ParamFilter { Empresa = empresa, Centro_Costo = centro }));
             Assert.Equal("No hay datos por mostrar", pre.MsgError);
             Assert.True(pre.Next_Identity() > 0, pre.MsgError);
+            Assert.True(pre.Next_Identity() > 0, pre.MsgError);   // a second call on the same instance
         }
 
         [Fact]

@@ -137,6 +137,7 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.False(cierre.ListKey());
             Assert.True(cierre.Eliminar(), cierre.MsgError);                                     // nothing left to delete is no error
             Assert.True(cierre.Next_Identity() > 0, cierre.MsgError);
+            Assert.True(cierre.Next_Identity() > 0, cierre.MsgError);   // a second call on the same instance
         }
 
         [Fact]
@@ -248,6 +249,7 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(hist.Eliminar(), hist.MsgError);
             Assert.False(hist.ListKey());
             Assert.True(hist.Next_Identity() > 0, hist.MsgError);
+            Assert.True(hist.Next_Identity() > 0, hist.MsgError);   // a second call on the same instance
 
             var histCentro = new TCatalogoxCentroCostoHist(Db.Conexion());
             histCentro.Cols = new TRegCatalogoxCentroCostoHist { Empresa = empresa, InicioPeriodo = Ini, FinPeriodo = Fin, ID = 501, Centro_Costo = 9, Saldo_00 = 5, Saldo_06 = 60, Fecha_Actualizacion = ajuste };
@@ -270,6 +272,7 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.False(histCentro.ListKey());
             Assert.False(new TCatalogoxCentroCostoHist(Db.Conexion()).Listar(new ParamFilter { Empresa = empresa, Centro_Costo = 9 }));
             Assert.True(histCentro.Next_Identity() > 0, histCentro.MsgError);
+            Assert.True(histCentro.Next_Identity() > 0, histCentro.MsgError);   // a second call on the same instance
 
             var histPres = new TPresupuestoHist(Db.Conexion());
             histPres.Cols = new TRegPresupuestoHist { Empresa = empresa, InicioPeriodo = Ini, FinPeriodo = Fin, Cuenta = 501, Centro_Costo = 9, Saldo_01 = 1200, Fecha_Actualizacion = ajuste };
@@ -291,6 +294,7 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.False(histPres.ListKey());
             Assert.False(new TPresupuestoHist(Db.Conexion()).Listar(new ParamFilter { Empresa = empresa, CtaContable = 501 }));
             Assert.True(histPres.Next_Identity() > 0, histPres.MsgError);
+            Assert.True(histPres.Next_Identity() > 0, histPres.MsgError);   // a second call on the same instance
         }
 
         [Fact]

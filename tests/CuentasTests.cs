@@ -52,9 +52,9 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.False(sub.ListKey());
             Assert.False(sub.Listar(new ParamFilter { Empresa = empresa }));
             Assert.Equal("No hay datos por mostrar", sub.MsgError);
-            int n = new TSubTiposCuentas(Db.Conexion()).Next_Identity();
+            int n = sub.Next_Identity();
             Assert.True(n > 0);
-            Assert.True(new TSubTiposCuentas(Db.Conexion()).Next_Identity() > n);
+            Assert.True(sub.Next_Identity() > n);               // a second call on the same instance
         }
 
         [Fact]
@@ -86,7 +86,7 @@ namespace WELVAVEX.Contabilidad.Tests
             var cat = new TCatalogo(Db.Conexion());
             int siguiente = cat.Next_Identity();
             Assert.True(siguiente > 0, cat.MsgError);
-            Assert.True(new TCatalogo(Db.Conexion()).Next_Identity() > siguiente);
+            Assert.True(cat.Next_Identity() > siguiente);        // a second call on the same instance
 
             // The parent, then its path (Padres: the ids of the branch, six digits each) once its ID is known.
             var padre = Cuenta(empresa, "1", 5);
@@ -240,8 +240,9 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(tipos.Guardar(), tipos.MsgError);
             Assert.False(tipos.Guardar());                      // the same ID again is refused
             Assert.NotEqual("", tipos.MsgError);
-            int otro = new TTipoAsientos(Db.Conexion()).Next_Identity();
-            Assert.True(new TParametros(Db.Conexion()).Next_Identity() > otro);
+            int otro = tipos.Next_Identity();                   // a second call on the same instance
+            var consecutivos = new TParametros(Db.Conexion());
+            Assert.True(consecutivos.Next_Identity() > otro && consecutivos.Next_Identity() > otro + 1);
             tipos.Cols = new TRegTipoAsientos { ID = otro, Empresa = empresa, Nombre = "AJU", Auxiliar = true, Fecha_Actualizacion = new DateTime(2024, 3, 6), Usuario_Modifica = "ana" };
             Assert.True(tipos.Guardar(), tipos.MsgError);
 
@@ -388,9 +389,9 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.False(mod.ListKey());
             Assert.False(mod.Listar(new ParamFilter { Nombre = nombre, NumeroInt = constante }));
             Assert.Equal("No hay datos por mostrar", mod.MsgError);
-            int n = new TModulosConcilia(Db.Conexion()).Next_Identity();
+            int n = mod.Next_Identity();
             Assert.True(n > 0, mod.MsgError);
-            Assert.True(new TModulosConcilia(Db.Conexion()).Next_Identity() > n);
+            Assert.True(mod.Next_Identity() > n);               // a second call on the same instance
         }
     }
 }

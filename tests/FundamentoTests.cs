@@ -32,6 +32,7 @@ namespace WELVAVEX.Contabilidad.Tests
             Assert.True(cont.Eliminar(), cont.MsgError);
             Assert.False(cont.ListKey());
             Assert.True(cont.Next_Identity() > 0, cont.MsgError);
+            Assert.True(cont.Next_Identity() > 0, cont.MsgError);   // a second call on the same instance
         }
 
         [Fact]

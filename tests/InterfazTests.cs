@@ -203,6 +203,7 @@ namespace WELVAVEX.Contabilidad.Tests
 
             int id = det.Next_Identity();
             Assert.True(id > 0, det.MsgError);
+            Assert.True(det.Next_Identity() > id);              // a second call on the same instance
         }
 
         [Fact]
