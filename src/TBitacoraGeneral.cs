@@ -31,7 +31,7 @@ namespace WELVAVEX.Contabilidad
             {
                 bool vRetorno = true;
                 TInsert vSql = new TInsert(this._Transaccion.Conexion);
-                ((TModify)vSql).Table = "Bitacora_general";
+                vSql.Table = "Bitacora_general";
                 vSql.Into("empresa" , new TValue(Cols.empresa ));
                 vSql.Into("modulo" , new TValue(Cols.modulo ));
                 vSql.Into("tipo_mov" , new TValue(Cols.tipo_mov ));
@@ -49,7 +49,7 @@ namespace WELVAVEX.Contabilidad
                 vSql.Into("UsuarioNt" , new TValue(Cols.UsuarioNt ));
                 // On failure the error is logged through Metodos.Save_Msg and kept in MsgError,
                 // and the method returns false instead of throwing.
-                if (!((TModify)vSql).Execute())
+                if (!vSql.Execute())
                 {
                     Metodos.Save_Msg(this, vSql.MSG_Error, "Guardar");
                     this.MsgError = vSql.MSG_Error;

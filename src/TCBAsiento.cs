@@ -140,7 +140,7 @@ namespace WELVAVEX.Contabilidad
                     // line is expected to fill only one of them. Example: credit 150, debit 0
                     // gives Monto 150, Credito true; credit 0, debit 80 gives Monto 80, Credito
                     // false.
-                    bool bCredito = det.MontoCredito > 0 ? true : false;
+                    bool bCredito = det.MontoCredito > 0;
                     decimal dMonto = det.MontoCredito + det.MontoDebito;
                     Ins.Into("Empresa", new TValue(Cols.Empresa));
                     Ins.Into("ID", new TValue(pIDAsiento));

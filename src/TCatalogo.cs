@@ -1145,7 +1145,7 @@ namespace WELVAVEX.Contabilidad
                     Valor.Data.TableName = "Consecutivo";
                     if (this._Data.Tables.Contains("Consecutivo")) this._Data.Tables.Remove("Consecutivo");
                     this._Data.Tables.Add(Valor.Data);
-                    Resp = Convert.ToInt32(Valor.Data.Rows[0].Field<int>(0));
+                    Resp = Valor.Data.Rows[0].Field<int>(0);
                 }
                 else
                 {

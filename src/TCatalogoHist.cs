@@ -544,28 +544,28 @@ namespace WELVAVEX.Contabilidad
             // through Record_Load_List.
             Cols = new TRegCatalogoHist();
 
-            Cols.Empresa = (pItem.Table.Columns.Contains("Empresa") == true ? pItem.Field<int>("Empresa") : 0);
-            Cols.InicioPeriodo = (pItem.Table.Columns.Contains("InicioPeriodo") == true ? pItem.Field<DateTime>("InicioPeriodo") : DateTime.Parse("1900/01/01"));
-            Cols.FinPeriodo = (pItem.Table.Columns.Contains("FinPeriodo") == true ? pItem.Field<DateTime>("FinPeriodo") : DateTime.Parse("1900/01/01"));
-            Cols.Cuenta = (pItem.Table.Columns.Contains("Cuenta") == true ? pItem.Field<int>("Cuenta") : 0);
-            Cols.Saldo_00 = (pItem.Table.Columns.Contains("Saldo_00") == true ? pItem.Field<decimal>("Saldo_00") : 0m);
-            Cols.Saldo_01 = (pItem.Table.Columns.Contains("Saldo_01") == true ? pItem.Field<decimal>("Saldo_01") : 0m);
-            Cols.Saldo_02 = (pItem.Table.Columns.Contains("Saldo_02") == true ? pItem.Field<decimal>("Saldo_02") : 0m);
-            Cols.Saldo_03 = (pItem.Table.Columns.Contains("Saldo_03") == true ? pItem.Field<decimal>("Saldo_03") : 0m);
-            Cols.Saldo_04 = (pItem.Table.Columns.Contains("Saldo_04") == true ? pItem.Field<decimal>("Saldo_04") : 0m);
-            Cols.Saldo_05 = (pItem.Table.Columns.Contains("Saldo_05") == true ? pItem.Field<decimal>("Saldo_05") : 0m);
-            Cols.Saldo_06 = (pItem.Table.Columns.Contains("Saldo_06") == true ? pItem.Field<decimal>("Saldo_06") : 0m);
-            Cols.Saldo_07 = (pItem.Table.Columns.Contains("Saldo_07") == true ? pItem.Field<decimal>("Saldo_07") : 0m);
-            Cols.Saldo_08 = (pItem.Table.Columns.Contains("Saldo_08") == true ? pItem.Field<decimal>("Saldo_08") : 0m);
-            Cols.Saldo_09 = (pItem.Table.Columns.Contains("Saldo_09") == true ? pItem.Field<decimal>("Saldo_09") : 0m);
-            Cols.Saldo_10 = (pItem.Table.Columns.Contains("Saldo_10") == true ? pItem.Field<decimal>("Saldo_10") : 0m);
-            Cols.Saldo_11 = (pItem.Table.Columns.Contains("Saldo_11") == true ? pItem.Field<decimal>("Saldo_11") : 0m);
-            Cols.Saldo_12 = (pItem.Table.Columns.Contains("Saldo_12") == true ? pItem.Field<decimal>("Saldo_12") : 0m);
-            Cols.Fecha_Actualizacion = (pItem.Table.Columns.Contains("Fecha_Actualizacion") == true ? pItem.Field<DateTime>("Fecha_Actualizacion") : DateTime.Parse("1900/01/01"));
-            Cols.ColumnaNombre = (pItem.Table.Columns.Contains("Columna") == true ? pItem.Field<string>("Columna") : "");
+            Cols.Empresa = (pItem.Table.Columns.Contains("Empresa") ? pItem.Field<int>("Empresa") : 0);
+            Cols.InicioPeriodo = (pItem.Table.Columns.Contains("InicioPeriodo") ? pItem.Field<DateTime>("InicioPeriodo") : DateTime.Parse("1900/01/01"));
+            Cols.FinPeriodo = (pItem.Table.Columns.Contains("FinPeriodo") ? pItem.Field<DateTime>("FinPeriodo") : DateTime.Parse("1900/01/01"));
+            Cols.Cuenta = (pItem.Table.Columns.Contains("Cuenta") ? pItem.Field<int>("Cuenta") : 0);
+            Cols.Saldo_00 = (pItem.Table.Columns.Contains("Saldo_00") ? pItem.Field<decimal>("Saldo_00") : 0m);
+            Cols.Saldo_01 = (pItem.Table.Columns.Contains("Saldo_01") ? pItem.Field<decimal>("Saldo_01") : 0m);
+            Cols.Saldo_02 = (pItem.Table.Columns.Contains("Saldo_02") ? pItem.Field<decimal>("Saldo_02") : 0m);
+            Cols.Saldo_03 = (pItem.Table.Columns.Contains("Saldo_03") ? pItem.Field<decimal>("Saldo_03") : 0m);
+            Cols.Saldo_04 = (pItem.Table.Columns.Contains("Saldo_04") ? pItem.Field<decimal>("Saldo_04") : 0m);
+            Cols.Saldo_05 = (pItem.Table.Columns.Contains("Saldo_05") ? pItem.Field<decimal>("Saldo_05") : 0m);
+            Cols.Saldo_06 = (pItem.Table.Columns.Contains("Saldo_06") ? pItem.Field<decimal>("Saldo_06") : 0m);
+            Cols.Saldo_07 = (pItem.Table.Columns.Contains("Saldo_07") ? pItem.Field<decimal>("Saldo_07") : 0m);
+            Cols.Saldo_08 = (pItem.Table.Columns.Contains("Saldo_08") ? pItem.Field<decimal>("Saldo_08") : 0m);
+            Cols.Saldo_09 = (pItem.Table.Columns.Contains("Saldo_09") ? pItem.Field<decimal>("Saldo_09") : 0m);
+            Cols.Saldo_10 = (pItem.Table.Columns.Contains("Saldo_10") ? pItem.Field<decimal>("Saldo_10") : 0m);
+            Cols.Saldo_11 = (pItem.Table.Columns.Contains("Saldo_11") ? pItem.Field<decimal>("Saldo_11") : 0m);
+            Cols.Saldo_12 = (pItem.Table.Columns.Contains("Saldo_12") ? pItem.Field<decimal>("Saldo_12") : 0m);
+            Cols.Fecha_Actualizacion = (pItem.Table.Columns.Contains("Fecha_Actualizacion") ? pItem.Field<DateTime>("Fecha_Actualizacion") : DateTime.Parse("1900/01/01"));
+            Cols.ColumnaNombre = (pItem.Table.Columns.Contains("Columna") ? pItem.Field<string>("Columna") : "");
             // In the comparison query, Total comes from SQL sums, so its column type has to read
             // as decimal.
-            Cols.Total = (pItem.Table.Columns.Contains("Total") == true ? pItem.Field<decimal>("Total") : 0.0m);
+            Cols.Total = (pItem.Table.Columns.Contains("Total") ? pItem.Field<decimal>("Total") : 0.0m);
 
             return Cols;
         }
@@ -584,7 +584,7 @@ namespace WELVAVEX.Contabilidad
                 spQuery.ResultData = true;
                 spQuery.SpName = "PL_Consecutivo";
                
-                if (spQuery.Execute()==true)
+                if (spQuery.Execute())
                 {
                     spQuery.Data.TableName = "Consecutivo";
                     if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");

@@ -181,7 +181,7 @@ namespace WELVAVEX.Contabilidad
                 // Cuenta is a string in the filter. It adds a condition only when it parses to a
                 // positive int. A non-numeric value makes int.Parse throw, which the catch turns
                 // into a false return with MsgError set.
-                if (pParam.Cuenta != null && pParam.Cuenta.ToString() != "")
+                if (pParam.Cuenta != null && pParam.Cuenta != "")
                 {
                     if (int.Parse(pParam.Cuenta) > 0)
                     {
@@ -312,7 +312,7 @@ namespace WELVAVEX.Contabilidad
             Cols.Usuario_Id = pItem.Field<Int16>("Usuario_Id");
             Cols.Rol_Id = pItem.Field<Int16>("Rol_Id");
             Cols.Cuenta = pItem.Field<int>("Cuenta");
-            Cols.Nombre = pItem.Table.Columns.Contains("Nombre") == true ? pItem.Field<string>("Nombre") : "";
+            Cols.Nombre = pItem.Table.Columns.Contains("Nombre") ? pItem.Field<string>("Nombre") : "";
 
             return Cols;
         }

@@ -113,7 +113,7 @@ namespace WELVAVEX.Contabilidad
             car.Parameters.AddWithValue("@pEmpresa", Cols.Empresa);
             // A null name is sent as an empty string, since AddWithValue with a null value leaves
             // the parameter unset and the call fails.
-            car.Parameters.AddWithValue("@pNombre", (object)Cols.Nombre ?? "");
+            car.Parameters.AddWithValue("@pNombre", Cols.Nombre ?? "");
             // The period start goes as a yyyyMMdd string, for example 2024-03-15 becomes
             // "20240315", which SQL Server converts to datetime regardless of language settings.
             car.Parameters.AddWithValue("@pInicio", String.Format("{0:yyyyMMdd}", Cols.Inicio));

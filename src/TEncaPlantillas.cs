@@ -73,7 +73,7 @@ namespace WELVAVEX.Contabilidad
                 if ((Cols.FechaAct.HasValue) && Cols.FechaAct > new DateTime(1900, 1, 1)) { oData.Into("FechaAct", new TValue(string.Format("{0:yyyyMMdd}", Cols.FechaAct))); }
 
                 oData.Into("Usuario_Modifica", new TValue(Cols.Usuario_Modifica));
-                if (oData.Execute() == false)
+                if (!oData.Execute())
                 {
                     Metodos.Save_Msg(this, oData.MSG_Error, "Guardar");
                     MsgError = oData.MSG_Error;
@@ -123,7 +123,7 @@ namespace WELVAVEX.Contabilidad
                 // value with its default.
                 oData.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
 
-                if (oData.Execute() == false)
+                if (!oData.Execute())
                 {
                     Metodos.Save_Msg(this, oData.MSG_Error, "Modificar");
                     MsgError = oData.MSG_Error;
@@ -157,7 +157,7 @@ namespace WELVAVEX.Contabilidad
                 oData.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
                 oData.Where(new TField("Recurrencia"), OperadoresFiltros.Igual, new TValue(true));
 
-                if (oData.Execute() == false)
+                if (!oData.Execute())
                 {
                     Metodos.Save_Msg(this, oData.MSG_Error, "ModificarFechaAct");
                     MsgError = oData.MSG_Error;
@@ -392,7 +392,7 @@ namespace WELVAVEX.Contabilidad
 
                     Mant.Cols.Plantilla = Cols.ID;
 
-                    if (Mant.Eliminar() == false)
+                    if (!Mant.Eliminar())
                     {
                         throw new Exception(Mant.MsgError);
                     }
@@ -406,7 +406,7 @@ namespace WELVAVEX.Contabilidad
 
                 oData.Where(new TField("ID"), OperadoresFiltros.Igual, new TValue(Cols.ID));
                 
-                if (oData.Execute() == false)
+                if (!oData.Execute())
                 {
                     Metodos.Save_Msg(this, oData.MSG_Error, "Eliminar");
                     MsgError = oData.MSG_Error;

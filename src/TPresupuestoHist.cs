@@ -143,7 +143,7 @@ public class TPresupuestoHist : TManagerTable
             TRegPresupuestoHist Reg = new();
 
             //Consultando
-            TQuery? SQLSelect = new (_Transaccion.Conexion);
+            TQuery SQLSelect = new (_Transaccion.Conexion);
             SQLSelect.Selected(new TField("A", "Empresa"));
             SQLSelect.Selected(new TField("A", "InicioPeriodo"));
             SQLSelect.Selected(new TField("A", "FinPeriodo"));
@@ -273,7 +273,7 @@ public class TPresupuestoHist : TManagerTable
             //Guardando
             TInsert SQLInsert = new (_Transaccion.Conexion);
 
-            TQuery? SQLSelect = new (_Transaccion.Conexion);
+            TQuery SQLSelect = new (_Transaccion.Conexion);
             SQLSelect.Selected(new TField("A", "Empresa"));
             // The period start and end are constants in the select list, formatted as yyyyMMdd.
             // Every copied row gets the same period. Example: a start of 2024-01-01 is written as
@@ -354,7 +354,7 @@ public class TPresupuestoHist : TManagerTable
             List<TRegPresupuestoHist> TempColsList = new ();
 
             //Consultando
-            TQuery? SQLSelect = new (_Transaccion.Conexion);
+            TQuery SQLSelect = new (_Transaccion.Conexion);
             SQLSelect.Selected(new TField("A", "Empresa"));
             SQLSelect.Selected(new TField("A", "InicioPeriodo"));
             SQLSelect.Selected(new TField("A", "FinPeriodo"));

@@ -121,7 +121,7 @@ public class TSAPDimensiones : TManagerTable
             TRegSAPDimensiones Reg = new();
 
             //Consultando
-            TQuery? SQLSelect = new (_Transaccion.Conexion);
+            TQuery SQLSelect = new (_Transaccion.Conexion);
             SQLSelect.Selected(new TField("A", "Empresa"));
             SQLSelect.Selected(new TField("A", "Dimension_ID"));
             SQLSelect.Selected(new TField("A", "Dimension_Nombre"));
@@ -212,7 +212,7 @@ public class TSAPDimensiones : TManagerTable
             List<TRegSAPDimensiones> TempColsList = new ();
 
             //Consultando
-            TQuery? SQLSelect = new (_Transaccion.Conexion);
+            TQuery SQLSelect = new (_Transaccion.Conexion);
             SQLSelect.Selected(new TField("A", "Empresa"));
             SQLSelect.Selected(new TField("A", "Dimension_ID"));
             SQLSelect.Selected(new TField("A", "Dimension_Nombre"));
