@@ -163,7 +163,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                var Lista = new List<TRegCatalogo>();
                 // The join matches on both company and subtype id, so a subtype of another company
                 // never joins.
                 var joinBuild = new TJoin(TTipoJoin.Inner, "SubTipos_Cuentas", "B");
@@ -491,7 +490,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                var Lista = new TRegCatalogo();
                 var selBuild = new WELVAVEX.AccesoDatos.TQuery(this._Transaccion.Conexion);
 
                 selBuild.Selected(new WELVAVEX.AccesoDatos.TField("A", "Empresa"));
@@ -562,7 +560,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                var Lista = new TRegCatalogo();
                 var selBuild = new WELVAVEX.AccesoDatos.TQuery(this._Transaccion.Conexion);
 
                 selBuild.Selected(new WELVAVEX.AccesoDatos.TField("A", "Empresa"));
@@ -685,7 +682,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                var Lista = new List<TRegCatalogo>();
                 var selBuild = new WELVAVEX.AccesoDatos.TQuery(this._Transaccion.Conexion);
 
                 selBuild.Selected(new WELVAVEX.AccesoDatos.TField("A", "Empresa"));
@@ -887,7 +883,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                var Lista = new List<TRegCatalogo>();
                 var selBuild = new WELVAVEX.AccesoDatos.TQuery(this._Transaccion.Conexion);
 
                 selBuild.Selected(new WELVAVEX.AccesoDatos.TField("A", "Empresa"));
@@ -990,7 +985,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                var Lista = new List<TRegCatalogo>();
                 var selBuild = new WELVAVEX.AccesoDatos.TQuery(this._Transaccion.Conexion);
 
                 selBuild.Selected(new WELVAVEX.AccesoDatos.TField("A", "Empresa"));
@@ -1060,10 +1054,9 @@ namespace WELVAVEX.Contabilidad
             this.ColsList = new List<TRegCatalogo>();
             foreach (DataRow Item in this._Data.Tables[0].Rows)
             {
-                TRegCatalogo Registro = new TRegCatalogo();
                 // Record_Col builds a new object for each row, so the list entries are distinct
                 // even though each passes through Cols.
-                Registro = this.Record_Col(Item);
+                TRegCatalogo Registro = this.Record_Col(Item);
                 this.ColsList.Add(Registro);
             }
         }

@@ -115,7 +115,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                var InfoReg = new TRegCatalogoHist();
                 TQuery sqlQuery = new TQuery(this._Transaccion.Conexion);
                 sqlQuery.Selected(new TField("A", "Empresa"));
                 sqlQuery.Selected(new TField("A", "InicioPeriodo"));
@@ -310,7 +309,6 @@ namespace WELVAVEX.Contabilidad
             try
             {
                 // Creo el listado de los registros
-                List<TRegCatalogoHist> Lista = new List<TRegCatalogoHist>();
                 // Variable para hacer la consulta
                 TQuery sqlTable = new TQuery(this._Transaccion.Conexion);
                 sqlTable.Selected(new TField("A", "Empresa"));
@@ -514,8 +512,7 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegCatalogoHist>();
             foreach (DataRow dr in _Data.Tables[0].Rows)
             {
-                var Reg = new TRegCatalogoHist();
-                Reg = Record_Col(dr);
+                var Reg = Record_Col(dr);
                 ColsList.Add(Reg);
             }
         }

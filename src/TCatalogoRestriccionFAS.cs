@@ -66,7 +66,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegCatalogoRestriccionFAS rg = new TRegCatalogoRestriccionFAS();
 
                 TQuery Q = new TQuery(_Transaccion.Conexion);
                 Q.Selected(new TField("A", "Empresa"));
@@ -151,7 +150,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegCatalogoRestriccionFAS> tpaSalida = new List<TRegCatalogoRestriccionFAS>();
 
                 TQuery Q = new TQuery(_Transaccion.Conexion);
                 Q.Selected(new TField("A", "Empresa"));
@@ -225,7 +223,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegCatalogoRestriccionFAS> tpaSalida = new List<TRegCatalogoRestriccionFAS>();
 
                 TQuery Q = new TQuery(_Transaccion.Conexion);
 
@@ -286,9 +283,8 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegCatalogoRestriccionFAS>();
             foreach (System.Data.DataRow row in _Data.Tables[0].Rows)
             {
-                TRegCatalogoRestriccionFAS fila = new TRegCatalogoRestriccionFAS();
 
-                fila = Record_Col(row);
+                TRegCatalogoRestriccionFAS fila = Record_Col(row);
 
                 ColsList.Add(fila);
             }

@@ -551,8 +551,7 @@ namespace WELVAVEX.Contabilidad
 			ColsList = new List<TRegCatalogoXCentroCosto>();
 			foreach (DataRow item in _Data.Tables[0].Rows)
 			{
-				var read = new TRegCatalogoXCentroCosto();
-				read = Record_Col(item);
+				var read = Record_Col(item);
 				ColsList.Add(read);
 			}
 		}

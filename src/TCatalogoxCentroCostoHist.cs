@@ -120,7 +120,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                var TReg = new TRegCatalogoxCentroCostoHist();
                 TQuery Query = new TQuery(this._Transaccion.Conexion);
 
                 Query.Selected(new TField("A", "Empresa"));
@@ -322,7 +321,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegCatalogoxCentroCostoHist> LReg = new List<TRegCatalogoxCentroCostoHist>();
                 TQuery Query = new TQuery(this._Transaccion.Conexion);
 
                 Query.Selected(new TField("A", "Empresa"));
@@ -392,9 +390,8 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegCatalogoxCentroCostoHist>();
             foreach (DataRow item in this._Data.Tables[0].Rows)
             {
-                TRegCatalogoxCentroCostoHist Reg = new TRegCatalogoxCentroCostoHist();
 
-                Reg = Record_Col(item);
+                TRegCatalogoxCentroCostoHist Reg = Record_Col(item);
                 ColsList.Add(Reg);
             }
         }

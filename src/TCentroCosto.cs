@@ -119,7 +119,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegCentroCosto vReg = new TRegCentroCosto();
                 TQuery vSql = new TQuery(_Transaccion.Conexion);
                 vSql.Selected(new TField("A", "Empresa"));
                 vSql.Selected(new TField("A", "ID"));
@@ -177,7 +176,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegCentroCosto vReg = new TRegCentroCosto();
                 TQuery vSql = new TQuery(_Transaccion.Conexion);
                 vSql.Selected(new TField("A", "Empresa"));
                 vSql.Selected(new TField("A", "ID"));
@@ -229,7 +227,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegCentroCosto vReg = new TRegCentroCosto();
                 // This is a left join from the link table. A link row whose cost centre has no
                 // catalogue row still comes back, with B columns null. Record_Col then fails on
                 // Field<int> for those nulls, and the catch turns it into a false return.
@@ -327,7 +324,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegCentroCosto> vList = new List<TRegCentroCosto>();
                 TQuery vSql = new TQuery(_Transaccion.Conexion);
                 vSql.Selected(new TField("A", "Empresa"));
                 vSql.Selected(new TField("A", "ID"));
@@ -403,7 +399,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegCentroCosto> vList = new List<TRegCentroCosto>();
                 TQuery vSql = new TQuery(_Transaccion.Conexion);
                 TJoin vJoin = new TJoin(TTipoJoin.LeftJoin, "Catalogo_Centro_Costo", "B");
                 vJoin.Where(new TField("B", "Empresa"), OperadoresFiltros.Igual, new TField("A", "Empresa"));
@@ -489,7 +484,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegCentroCosto> vList = new List<TRegCentroCosto>();
                 TQuery vSql = new TQuery(_Transaccion.Conexion);
                 vSql.Selected(new TField("A", "Empresa"));
                 vSql.Selected(new TField("A", "ID"));
@@ -550,7 +544,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegCentroCosto vReg = new TRegCentroCosto();
                 TQuery vSql = new TQuery(_Transaccion.Conexion);
                 vSql.Selected(new TField("A", "Empresa"));
                 vSql.Selected(new TField("A", "ID"));
@@ -606,8 +599,7 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegCentroCosto>();
             foreach (System.Data.DataRow Item in _Data.Tables[0].Rows)
             {
-                TRegCentroCosto vCol = new TRegCentroCosto();
-                vCol = Record_Col(Item);
+                TRegCentroCosto vCol = Record_Col(Item);
                 ColsList.Add(vCol);
             }
         }

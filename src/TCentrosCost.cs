@@ -107,7 +107,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegCentrosCost vClase = new TRegCentrosCost();
                 //Creacion ado
                 TQuery vQuery = new TQuery(_Transaccion.Conexion);
                 vQuery.Selected(new TField("A", "ID"));
@@ -208,7 +207,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegCentrosCost> vResult = new List<TRegCentrosCost>();
                 //Creacion ado
                 TQuery vQuery = new TQuery(_Transaccion.Conexion);
                 vQuery.Selected(new TField("A", "ID"));
@@ -284,9 +282,8 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegCentrosCost>();
             foreach (DataRow vItem in _Data.Tables[0].Rows)
             {
-                TRegCentrosCost vClase = new TRegCentrosCost();
                 // Record_Col also assigns Cols, so after the loop Cols holds the last row.
-                vClase = Record_Col(vItem);
+                TRegCentrosCost vClase = Record_Col(vItem);
                 ColsList.Add(vClase);
             }
         }

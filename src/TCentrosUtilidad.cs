@@ -102,7 +102,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegCentrosUtilidad vClase = new TRegCentrosUtilidad();
                 //Creacion ado
                 TQuery vQuery = new TQuery(_Transaccion.Conexion);
                 vQuery.Selected(new TField("A", "ID"));
@@ -199,7 +198,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegCentrosUtilidad> vResult = new List<TRegCentrosUtilidad>();
                 //Creacion ado
                 TQuery vQuery = new TQuery(_Transaccion.Conexion);
                 vQuery.Selected(new TField("A", "ID"));
@@ -269,9 +267,8 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegCentrosUtilidad>();
             foreach (DataRow vItem in _Data.Tables[0].Rows)
             {
-                TRegCentrosUtilidad vClase = new TRegCentrosUtilidad();
                 // Record_Col reassigns Cols, so after the loop Cols holds the last listed row.
-                vClase = Record_Col(vItem);
+                TRegCentrosUtilidad vClase = Record_Col(vItem);
                 ColsList.Add(vClase);
             }
         }

@@ -94,7 +94,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegCierreFiscal lxsNewCol = new TRegCierreFiscal();
                 TQuery lxsQuery = new TQuery(_Transaccion.Conexion);
                 lxsQuery.Selected(new TField("A","Empresa"));
                 lxsQuery.Selected(new TField("A","PeriodoIni"));
@@ -237,7 +236,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegCierreFiscal> lxsNewCol = new List<TRegCierreFiscal>();
                 TQuery lxsQuery = new TQuery(_Transaccion.Conexion);
                 lxsQuery.Selected(new TField("A","Empresa"));
                 lxsQuery.Selected(new TField("A","PeriodoIni"));
@@ -290,8 +288,7 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegCierreFiscal>();
             foreach (DataRow dr in _Data.Tables[0].Rows)
             {
-                TRegCierreFiscal lxsNewCol = new TRegCierreFiscal();
-                lxsNewCol = Record_Col(dr);
+                TRegCierreFiscal lxsNewCol = Record_Col(dr);
                 ColsList.Add(lxsNewCol);
             }
         }

@@ -88,7 +88,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegContadores lxsNewCol = new TRegContadores();
                 TQuery lxsQuery = new TQuery(_Transaccion.Conexion);
                 lxsQuery.Selected(new TField("A","Empresa"));
                 lxsQuery.Selected(new TField("A","InicioPeriodo"));
@@ -162,7 +161,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegContadores> lxsNewCol = new List<TRegContadores>();
                 TQuery lxsQuery = new TQuery(_Transaccion.Conexion);
                 lxsQuery.Selected(new TField("A","Empresa"));
                 lxsQuery.Selected(new TField("A","InicioPeriodo"));
@@ -218,8 +216,7 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegContadores>();
             foreach (DataRow dr in _Data.Tables[0].Rows)
             {
-                TRegContadores lxsNewCol = new TRegContadores();
-                lxsNewCol = Record_Col(dr);
+                TRegContadores lxsNewCol = Record_Col(dr);
                 ColsList.Add(lxsNewCol);
             }
         }

@@ -267,10 +267,6 @@ namespace WELVAVEX.Contabilidad
             {
                 TQuery q = new TQuery(_Transaccion.Conexion);
 
-                // This CASE is built but never added to the query; the signed sum is written
-                // directly in the raw SQL below.
-                TCase cc = new TCase(new TField("Credito"), new TField("", "Monto"),"Monto");
-                cc.AddWhen(new TValue("1"), new TField("", "Monto * -1"));
 
                 // The whole statement goes in as one raw selected field. Credits count negative
                 // and debits positive, so an entry whose lines net to anything but 0 is returned;

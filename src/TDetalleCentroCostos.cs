@@ -244,9 +244,7 @@ namespace WELVAVEX.Contabilidad
             this.ColsList = new List<TRegDetalleCentroCostos>();
             foreach (System.Data.DataRow _Item in _Data.Tables[0].Rows)
             {
-                // This instance is discarded; Record_Col returns the object it builds itself.
-                var _Registro = new TRegDetalleCentroCostos();
-                _Registro = Record_Col(_Item);
+                var _Registro = Record_Col(_Item);
                 this.ColsList.Add(_Registro);
             }
         }

@@ -247,8 +247,7 @@ namespace WELVAVEX.Contabilidad
             this.ColsList = new List<TRegDetalleCentroUtilidad>();
             foreach (System.Data.DataRow _Item in _Data.Tables[0].Rows)
             {
-                var _Registro = new TRegDetalleCentroUtilidad();
-                _Registro = Record_Col(_Item);
+                var _Registro = Record_Col(_Item);
                 this.ColsList.Add(_Registro);
             }
         }

@@ -103,7 +103,6 @@ namespace WELVAVEX.Contabilidad
             try
             {
 
-                TRegDetalleInterfazAuxiliares vDatoD = new TRegDetalleInterfazAuxiliares();
 
                 TQuery query = new TQuery(_Transaccion.Conexion);
                 query.Selected(new TField("A", "Empresa"));
@@ -286,7 +285,6 @@ namespace WELVAVEX.Contabilidad
             try
             {
 
-                List<TRegDetalleInterfazAuxiliares> vListDatoD = new List<TRegDetalleInterfazAuxiliares>();
 
                 TQuery query = new TQuery(_Transaccion.Conexion);
                 query.Selected(new TField("A", "Empresa"));
@@ -368,8 +366,7 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegDetalleInterfazAuxiliares>();
             foreach (DataRow tds in _Data.Tables[0].Rows)
             {
-                var vDatoD = new TRegDetalleInterfazAuxiliares();
-                vDatoD = Record_Col(tds);
+                var vDatoD = Record_Col(tds);
                 ColsList.Add(vDatoD);
             }
         }

@@ -100,7 +100,6 @@ namespace WELVAVEX.Contabilidad
 
             try
             {
-                TRegModulosConcilia _Cols = new TRegModulosConcilia();
                 TQuery _Query = new TQuery(_Transaccion.Conexion);
                 _Query.Selected(new TField("A", "Modulo_Nombre"));
                 _Query.Selected(new TField("A", "Modulo_Constante"));
@@ -185,7 +184,6 @@ namespace WELVAVEX.Contabilidad
             try
             {
 
-                List<TRegModulosConcilia> ListCols = new List<TRegModulosConcilia>();
 
                 TQuery _Query = new TQuery(_Transaccion.Conexion);
                 _Query.Selected(new TField("A", "Modulo_Nombre"));
@@ -246,9 +244,8 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegModulosConcilia>();
             foreach (DataRow _Item in this._Data.Tables[0].Rows)
             {
-                TRegModulosConcilia _Cols = new TRegModulosConcilia();
                 // Record_Col also assigns Cols, so after the loop Cols holds the last row listed.
-                _Cols = Record_Col(_Item);
+                TRegModulosConcilia _Cols = Record_Col(_Item);
                 ColsList.Add(_Cols);
             }
         }

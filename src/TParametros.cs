@@ -112,7 +112,6 @@ namespace WELVAVEX.Contabilidad
 
             try
             {
-                TRegParametros _Cols = new TRegParametros();
                 TQuery _Query = new TQuery(_Transaccion.Conexion);
                 _Query.Selected(new TField("A", "Empresa"));
                 _Query.Selected(new TField("A", "TipoAsiento"));
@@ -219,7 +218,6 @@ namespace WELVAVEX.Contabilidad
             try
             {
 
-                List<TRegParametros> ListCols = new List<TRegParametros>();
 
                 TQuery _Query = new TQuery(_Transaccion.Conexion);
                 _Query.Selected(new TField("A", "Empresa"));
@@ -287,8 +285,7 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegParametros>();
             foreach (DataRow _Item in this._Data.Tables[0].Rows)
             {
-                TRegParametros _Cols = new TRegParametros();
-                _Cols = Record_Col(_Item);
+                TRegParametros _Cols = Record_Col(_Item);
                 ColsList.Add(_Cols);
             }
         }

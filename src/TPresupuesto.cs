@@ -410,9 +410,7 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegPresupuesto>();
             foreach (DataRow Item in  _Data.Tables[0].Rows) 
             {                
-               var Reg = new TRegPresupuesto(); 
-               // The record created on the line above is replaced by the one Record_Col returns.
-               Reg = Record_Col(Item);   
+               var Reg = Record_Col(Item);   
                                 
                ColsList.Add(Reg);               
             }

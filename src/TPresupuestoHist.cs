@@ -140,7 +140,6 @@ public class TPresupuestoHist : TManagerTable
         try
         {
             //Declarando Variables
-            TRegPresupuestoHist Reg = new();
 
             //Consultando
             TQuery SQLSelect = new (_Transaccion.Conexion);
@@ -351,7 +350,6 @@ public class TPresupuestoHist : TManagerTable
         try
         {
             //Declarando Variables
-            List<TRegPresupuestoHist> TempColsList = new ();
 
             //Consultando
             TQuery SQLSelect = new (_Transaccion.Conexion);
@@ -437,8 +435,7 @@ public class TPresupuestoHist : TManagerTable
         //Recorriendo los registos
         foreach (DataRow Item in _Data.Tables[0].Rows)
         {
-            TRegPresupuestoHist Reg = new();
-            Reg = Record_Col(Item);
+            TRegPresupuestoHist Reg = Record_Col(Item);
             ColsList.Add(Reg);
         }
     }

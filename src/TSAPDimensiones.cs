@@ -118,7 +118,6 @@ public class TSAPDimensiones : TManagerTable
         try
         {
             //Declarando Variables
-            TRegSAPDimensiones Reg = new();
 
             //Consultando
             TQuery SQLSelect = new (_Transaccion.Conexion);
@@ -209,7 +208,6 @@ public class TSAPDimensiones : TManagerTable
         try
         {
             //Declarando Variables
-            List<TRegSAPDimensiones> TempColsList = new ();
 
             //Consultando
             TQuery SQLSelect = new (_Transaccion.Conexion);
@@ -275,8 +273,7 @@ public class TSAPDimensiones : TManagerTable
         //Recorriendo los registos
         foreach (DataRow Item in _Data.Tables[0].Rows)
         {
-            TRegSAPDimensiones Reg = new();
-            Reg = Record_Col(Item);
+            TRegSAPDimensiones Reg = Record_Col(Item);
             ColsList.Add(Reg);
         }
     }

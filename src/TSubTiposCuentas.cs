@@ -112,8 +112,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                // reg is never used; the record read ends up in Cols through Record_Load.
-                TRegSubTiposCuentas reg = new();
                 TQuery sqlComm = new(_Transaccion.Conexion);
                 sqlComm.Selected(new TField("A", "ID"));
                 sqlComm.Selected(new TField("A", "Tipo"));
@@ -168,7 +166,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegSubTiposCuentas reg = new();
                 TQuery sqlComm = new(_Transaccion.Conexion);
                 sqlComm.Selected(new TField("A", "ID"));
                 sqlComm.Selected(new TField("A", "Tipo"));
@@ -264,7 +261,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegSubTiposCuentas> List = new();
                 TQuery sqlComm = new(_Transaccion.Conexion);
                 sqlComm.Selected(new TField("A", "ID"));
                 sqlComm.Selected(new TField("A", "Tipo"));
@@ -340,10 +336,9 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegSubTiposCuentas>();
             foreach (DataRow Item in _Data.Tables[0].Rows)
             {
-                TRegSubTiposCuentas Reg = new();
                 // Record_Col also overwrites Cols, so after a listing Cols holds the last row
                 // read.
-                Reg = Record_Col(Item);
+                TRegSubTiposCuentas Reg = Record_Col(Item);
 
                 ColsList.Add(Reg);
             }

@@ -108,8 +108,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                // reg is not used.
-                TRegTipoAsientos reg = new();
                 TQuery sqlComm = new(_Transaccion.Conexion);
                 sqlComm.Selected(new TField("A", "ID"));
                 sqlComm.Selected(new TField("A", "Empresa"));
@@ -200,7 +198,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegTipoAsientos> List = new();
                 TQuery sqlComm = new(_Transaccion.Conexion);
                 sqlComm.Selected(new TField("A", "ID"));
                 sqlComm.Selected(new TField("A", "Empresa"));
@@ -264,8 +261,7 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegTipoAsientos>();
             foreach (DataRow Item in _Data.Tables[0].Rows)
             {
-                TRegTipoAsientos Reg = new();
-                Reg = Record_Col(Item);
+                TRegTipoAsientos Reg = Record_Col(Item);
 
                 ColsList.Add(Reg);
             }

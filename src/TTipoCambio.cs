@@ -37,12 +37,8 @@ namespace WELVAVEX.Contabilidad
         /// <returns></returns>
         public bool Listar(ParamFilter pParam)
         {
-            // Result is never changed from true, so the date condition depends only on
-            // pParam.Fecha.
-            var Result = true;
             try
             {
-                List<TRegTipoCambio> List = new();
                 TQuery sqlComm = new(_Transaccion.Conexion);
                 sqlComm.Selected(new TField("A", "Empresa"));
                 sqlComm.Selected(new TField("A", "Moneda"));
@@ -62,7 +58,7 @@ namespace WELVAVEX.Contabilidad
                     sqlComm.Where(new TField("A", "Moneda"), OperadoresFiltros.Igual, new TValue(pParam.Moneda));
                 }
                 //Si el parámetro viene vacío no entra
-                if (Result && pParam.Fecha > new DateTime(1900, 1, 1))
+                if (pParam.Fecha > new DateTime(1900, 1, 1))
                 {
                     // The Fecha column is converted with style 112, the yyyymmdd form, so its time
                     // part takes no part in the match. For example, 2024-03-05 14:00 becomes
@@ -156,8 +152,7 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegTipoCambio>();
             foreach (DataRow Item in _Data.Tables[0].Rows)
             {
-                TRegTipoCambio Reg = new();
-                Reg = Record_Col(Item);
+                TRegTipoCambio Reg = Record_Col(Item);
 
                 ColsList.Add(Reg);
             }
@@ -192,7 +187,6 @@ namespace WELVAVEX.Contabilidad
         {
             // -1 is returned when the query fails.
             var Result = -1L;
-            TRegTipoCambio Reg = new();
             TQuery sqlComm = new(_Transaccion.Conexion);
             sqlComm.Selected(new TMax(new TField("A", "ID"), "Maximo"));
             sqlComm.From(new TFrom("Tipo_Cambios", "A", true));

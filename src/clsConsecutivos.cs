@@ -128,7 +128,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegInterfazAuxiliares Obj = new TRegInterfazAuxiliares();
                 TQuery _Query = new TQuery(_Transaccion.Conexion);
 
                 _Query.Selected(new TField("A", "Empresa"));
@@ -225,7 +224,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegInterfazAuxiliares> List = new List<TRegInterfazAuxiliares>();
                 TQuery _Query = new TQuery(_Transaccion.Conexion);
 
                 _Query.Selected(new TField("A", "Empresa"));
@@ -306,7 +304,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                List<TRegInterfazAuxiliares> List = new List<TRegInterfazAuxiliares>();
                 // The first of the next month, whatever day of the month pFecha is, so the
                 // strict "Menor" filter below covers every day of the interface's month.
                 pFecha = new DateTime(pFecha.Year, pFecha.Month, 1).AddMonths(1); //Se obtiene la fecha del final del mes de la interfaz
@@ -369,9 +366,8 @@ namespace WELVAVEX.Contabilidad
             {
                 // This loop variable shadows the Cols property. Record_Col still overwrites the
                 // property itself.
-                TRegInterfazAuxiliares Cols = new TRegInterfazAuxiliares();
 
-                Cols = Record_Col(row);
+                TRegInterfazAuxiliares Cols = Record_Col(row);
                 ColsList.Add(Cols);
             }
         }
@@ -591,7 +587,6 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TRegMesesCerrados Obj = new TRegMesesCerrados();
                 TQuery _Query = new TQuery(_Transaccion.Conexion);
 
                 _Query.Selected(new TField("A", "Empresa"));
