@@ -45,7 +45,7 @@ namespace WELVAVEX.Contabilidad
             try
             {
                 TContabilidad ContactPersonManager = new TContabilidad(_Transaccion.Conexion);
-                ContactPersonManager.Cols.Nombre = "PLANTILLAS";
+                ContactPersonManager.Cols.Nombre = TContabilidad.ncPlantilla;
                 bool Retorno = true;
 
                 TInsert oData = new TInsert(_Transaccion.Conexion);

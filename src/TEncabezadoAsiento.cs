@@ -65,7 +65,7 @@ namespace WELVAVEX.Contabilidad
             try
             {
                 TContabilidad Cont = new TContabilidad(_Transaccion.Conexion);
-                Cont.Cols.Nombre = "ASIENTOS";
+                Cont.Cols.Nombre = TContabilidad.ncAsiento;
 
                 bool Result = true;
                 TInsert Comando = new TInsert(_Transaccion.Conexion);
@@ -114,7 +114,7 @@ namespace WELVAVEX.Contabilidad
             try
             {
                 TContabilidad Cont = new TContabilidad(_Transaccion.Conexion);
-                Cont.Cols.Nombre = "ASIENTOS";
+                Cont.Cols.Nombre = TContabilidad.ncAsiento;
 
                 TQuery AsientoDup = new TQuery(_Transaccion.Conexion);
                 AsientoDup.Selected(new TField("A", "Id"));
@@ -150,8 +150,8 @@ namespace WELVAVEX.Contabilidad
                 Comando.Into("Numero", (Cols.Numero));
                 Comando.Into("Descripcion", new TField("A", "Descripcion"));                
                 Comando.Into("Fecha", string.Format("{0:yyyyMMdd}", Cols.Fecha));
-                // Duplicates always start in Estado 4, whatever state the source had.
-                Comando.Into("Estado", 4);
+                // Duplicates always start as Anulado, whatever state the source had.
+                Comando.Into("Estado", (int)ELD_EstadoAsiento.Anulado);
                 Comando.Into("Debitos", new TField("A", "Debitos"));
                 Comando.Into("Creditos", new TField("A", "Creditos"));
                 Comando.Into("Empresa", new TField("A", "Empresa"));
