@@ -13,7 +13,8 @@ namespace WELVAVEX.Contabilidad.Tests
 
         public static Acceso_Generico Conexion() => new Acceso_Generico(Cadena);
 
-        public static int NuevaEmpresa() => Interlocked.Increment(ref _Empresa);
+        // Steps of two, so that the "another company" a test makes as its own number + 1 is never another test's.
+        public static int NuevaEmpresa() => Interlocked.Add(ref _Empresa, 2);
 
         /// <summary>Runs SQL directly, for rows that other modules fill and for checks; values go as $1, $2, ...</summary>
         public static object Valor(string pSql, params object[] pValores)
