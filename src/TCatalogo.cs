@@ -1126,25 +1126,25 @@ namespace WELVAVEX.Contabilidad
             try
             {
                 int Resp = -1;
-                var Valor = new WELVAVEX.AccesoDatos.TStoreProcedure(this._Transaccion.Conexion);
-                Valor.ResultData = true;
-                Valor.SpName = "PL_Consecutivo";
-                Valor.Param(new WELVAVEX.AccesoDatos.TValue(11111), WELVAVEX.AccesoDatos.TTipoParamSP.tpNinguno);
-                if (Valor.Execute())
+                var spBuild = new WELVAVEX.AccesoDatos.TStoreProcedure(this._Transaccion.Conexion);
+                spBuild.ResultData = true;
+                spBuild.SpName = "PL_Consecutivo";
+                spBuild.Param(new WELVAVEX.AccesoDatos.TValue(11111), WELVAVEX.AccesoDatos.TTipoParamSP.tpNinguno);
+                if (spBuild.Execute())
                 {
                     // The result table is kept in _Data under the name Consecutivo. Its first
                     // column of the first row must be an int, or Field of int throws and the
                     // method returns -1 through the catch.
-                    Valor.Data.TableName = "Consecutivo";
+                    spBuild.Data.TableName = "Consecutivo";
                     if (this._Data.Tables.Contains("Consecutivo")) this._Data.Tables.Remove("Consecutivo");
-                    this._Data.Tables.Add(Valor.Data);
-                    Resp = Valor.Data.Rows[0].Field<int>(0);
+                    this._Data.Tables.Add(spBuild.Data);
+                    Resp = spBuild.Data.Rows[0].Field<int>(0);
                 }
                 else
                 {
                     // A failed procedure call sets MsgError without logging, unlike the exception
                     // path.
-                    this.MsgError = Valor.MSG_Error;
+                    this.MsgError = spBuild.MSG_Error;
                     Resp = -1;
                 }
                 return Resp;

@@ -576,7 +576,7 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                int Reg = -1;
+                int vIdentity = -1;
                 TStoreProcedure spQuery = new TStoreProcedure(this._Transaccion.Conexion);
                 spQuery.ResultData = true;
                 spQuery.SpName = "PL_Consecutivo";
@@ -586,16 +586,16 @@ namespace WELVAVEX.Contabilidad
                     spQuery.Data.TableName = "Consecutivo";
                     if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
                     _Data.Tables.Add(spQuery.Data);
-                    Reg = spQuery.Data.Rows[0].Field<int>(0);
+                    vIdentity = spQuery.Data.Rows[0].Field<int>(0);
                 }
                 else
                 {
                     // This failure path sets MsgError but, unlike the catch block, does not write
                     // to the message log.
                     MsgError = spQuery.MSG_Error;
-                    Reg = -1;
+                    vIdentity = -1;
                 }
-                return Reg;
+                return vIdentity;
             }
             catch (Exception ex)
             {

@@ -34,17 +34,17 @@ namespace WELVAVEX.Contabilidad
             {
                 bool tplSalida = true;
 
-                TDelete TQ = new TDelete(_Transaccion.Conexion);
-                TQ.Table = "Catalogo_RestriccionFAS";
-                TQ.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
-                TQ.Where(new TField("Usuario_Id"), OperadoresFiltros.Igual, new TValue(Cols.Usuario_Id));
-                TQ.Where(new TField("Rol_Id"), OperadoresFiltros.Igual, new TValue(Cols.Rol_Id));
-                TQ.Where(new TField("Cuenta"), OperadoresFiltros.Igual, new TValue(Cols.Cuenta));
+                TDelete vDelete = new TDelete(_Transaccion.Conexion);
+                vDelete.Table = "Catalogo_RestriccionFAS";
+                vDelete.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
+                vDelete.Where(new TField("Usuario_Id"), OperadoresFiltros.Igual, new TValue(Cols.Usuario_Id));
+                vDelete.Where(new TField("Rol_Id"), OperadoresFiltros.Igual, new TValue(Cols.Rol_Id));
+                vDelete.Where(new TField("Cuenta"), OperadoresFiltros.Igual, new TValue(Cols.Cuenta));
 
-                if (!TQ.Execute())
+                if (!vDelete.Execute())
                 {
-                    Metodos.Save_Msg(this, TQ.MSG_Error, "Eliminar");
-                    MsgError = TQ.MSG_Error;
+                    Metodos.Save_Msg(this, vDelete.MSG_Error, "Eliminar");
+                    MsgError = vDelete.MSG_Error;
                     tplSalida = false;
                 }
 
@@ -122,18 +122,18 @@ namespace WELVAVEX.Contabilidad
             {
                 bool tplSalida = true;
 
-                TInsert TQ = new TInsert(_Transaccion.Conexion);
-                TQ.Table = "Catalogo_RestriccionFAS";
+                TInsert vInsert = new TInsert(_Transaccion.Conexion);
+                vInsert.Table = "Catalogo_RestriccionFAS";
 
-                TQ.Into("Empresa", new TValue(Cols.Empresa));
-                TQ.Into("Usuario_Id", new TValue(Cols.Usuario_Id));
-                TQ.Into("Rol_Id", new TValue(Cols.Rol_Id));
-                TQ.Into("Cuenta", new TValue(Cols.Cuenta));
+                vInsert.Into("Empresa", new TValue(Cols.Empresa));
+                vInsert.Into("Usuario_Id", new TValue(Cols.Usuario_Id));
+                vInsert.Into("Rol_Id", new TValue(Cols.Rol_Id));
+                vInsert.Into("Cuenta", new TValue(Cols.Cuenta));
 
-                if (!TQ.Execute())
+                if (!vInsert.Execute())
                 {
-                    Metodos.Save_Msg(this, TQ.MSG_Error, "Guardar");
-                    MsgError = TQ.MSG_Error;
+                    Metodos.Save_Msg(this, vInsert.MSG_Error, "Guardar");
+                    MsgError = vInsert.MSG_Error;
                     tplSalida = false;
                 }
 

@@ -551,8 +551,8 @@ namespace WELVAVEX.Contabilidad
 			ColsList = new List<TRegCatalogoXCentroCosto>();
 			foreach (DataRow item in _Data.Tables[0].Rows)
 			{
-				var read = Record_Col(item);
-				ColsList.Add(read);
+				var vReg = Record_Col(item);
+				ColsList.Add(vReg);
 			}
 		}
 

@@ -438,7 +438,7 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                int pIdentity = -1;
+                int vIdentity = -1;
 
                 TStoreProcedure NextId = new TStoreProcedure(this._Transaccion.Conexion)
                 {
@@ -455,14 +455,14 @@ namespace WELVAVEX.Contabilidad
                     this._Data.Tables.Add(NextId.Data);
                     // Field<int> throws if the procedure returns no row or a non-integer first
                     // column; the catch then turns it into -1.
-                    pIdentity = NextId.Data.Rows[0].Field<int>(0);
+                    vIdentity = NextId.Data.Rows[0].Field<int>(0);
                 }
                 else
                 {
                     this.MsgError = NextId.MSG_Error;
-                    pIdentity = -1;
+                    vIdentity = -1;
                 }
-                return pIdentity;
+                return vIdentity;
             }
             catch (Exception ex)
             {

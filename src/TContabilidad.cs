@@ -62,15 +62,15 @@ namespace WELVAVEX.Contabilidad
                     + " EXECUTE @RC = [dbo].[SigContadorGen] @Nombre " + Environment.NewLine
                     + " SELECT @RC";
 
-            SqlCommand car = new SqlCommand(query, SqlConexion);
+            SqlCommand vComando = new SqlCommand(query, SqlConexion);
             // Trims the counter name before lookup; a null Nombre throws here, before the
             // connection is opened.
-            car.Parameters.AddWithValue("@pNombre", Cols.Nombre.Trim());
+            vComando.Parameters.AddWithValue("@pNombre", Cols.Nombre.Trim());
 
             SqlConexion.Open();
             {
-                car.Connection = SqlConexion;
-                Dr = car.ExecuteReader();
+                vComando.Connection = SqlConexion;
+                Dr = vComando.ExecuteReader();
                 if (Dr.HasRows)
                 {
                     // Only one row is expected; if more come back, the last value read wins. With
@@ -109,22 +109,22 @@ namespace WELVAVEX.Contabilidad
                     + " SELECT @RC ";
 
 
-            SqlCommand car = new SqlCommand(query, SqlConexion);
-            car.Parameters.AddWithValue("@pEmpresa", Cols.Empresa);
+            SqlCommand vComando = new SqlCommand(query, SqlConexion);
+            vComando.Parameters.AddWithValue("@pEmpresa", Cols.Empresa);
             // A null name is sent as an empty string, since AddWithValue with a null value leaves
             // the parameter unset and the call fails.
-            car.Parameters.AddWithValue("@pNombre", Cols.Nombre ?? "");
+            vComando.Parameters.AddWithValue("@pNombre", Cols.Nombre ?? "");
             // The period start goes as a yyyyMMdd string, for example 2024-03-15 becomes
             // "20240315", which SQL Server converts to datetime regardless of language settings.
-            car.Parameters.AddWithValue("@pInicio", String.Format("{0:yyyyMMdd}", Cols.Inicio));
+            vComando.Parameters.AddWithValue("@pInicio", String.Format("{0:yyyyMMdd}", Cols.Inicio));
 
             SqlConexion.Open();
             {
-                car.Connection = SqlConexion;
+                vComando.Connection = SqlConexion;
 
 
 
-                Dr = car.ExecuteReader();
+                Dr = vComando.ExecuteReader();
                 if (Dr.HasRows)
                 {
                     while (Dr.Read())

@@ -30,7 +30,7 @@ namespace WELVAVEX.Contabilidad
             try
             {
 
-                bool SW_Error = true;
+                bool vRetorno = true;
                 TUpdate query = new TUpdate(_Transaccion.Conexion);
                 query.Table = "Detalle_Interfaz_Auxiliares";
                 query.SetValue("Cuenta", new TValue(Cols.Cuenta));
@@ -51,9 +51,9 @@ namespace WELVAVEX.Contabilidad
                 {
                     WELVAVEX.Mensajes.Metodos.Save_Msg(this, query.MSG_Error, "Modificar");
                     MsgError = query.MSG_Error;
-                    SW_Error = false;
+                    vRetorno = false;
                 }
-                return SW_Error;
+                return vRetorno;
             }
             catch (Exception e)
             {
@@ -71,7 +71,7 @@ namespace WELVAVEX.Contabilidad
             try
             {
 
-                bool SW_Error = true;
+                bool vRetorno = true;
                 TDelete query = new TDelete(_Transaccion.Conexion);
                 query.Table = "Detalle_Interfaz_Auxiliares";
                 query.Where(new TField("Empresa"), OperadoresFiltros.Igual, new TValue(Cols.Empresa));
@@ -82,9 +82,9 @@ namespace WELVAVEX.Contabilidad
                 {
                     WELVAVEX.Mensajes.Metodos.Save_Msg(this, query.MSG_Error, "Eliminar");
                     MsgError = query.MSG_Error;
-                    SW_Error = false;
+                    vRetorno = false;
                 }
-                return SW_Error;
+                return vRetorno;
             }
             catch (Exception e)
             {
@@ -163,7 +163,7 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                bool SW_Error = true;
+                bool vRetorno = true;
                 TInsert query = new TInsert(_Transaccion.Conexion);
                 query.Table = "Detalle_Interfaz_Auxiliares";
                 query.Into("Empresa", new TValue(Cols.Empresa));
@@ -181,9 +181,9 @@ namespace WELVAVEX.Contabilidad
                 {
                     WELVAVEX.Mensajes.Metodos.Save_Msg(this, query.MSG_Error, "Guardar");
                     MsgError = query.MSG_Error;
-                    SW_Error = false;
+                    vRetorno = false;
                 }
-                return SW_Error;
+                return vRetorno;
             }
             catch (Exception e)
             {
@@ -201,7 +201,7 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                bool SW_Error = true;
+                bool vRetorno = true;
 
                 // A non-positive Monto is multiplied by -1, so every stored amount ends up zero or
                 // positive. For example, -150.00 is stored as 150.00.
@@ -214,32 +214,32 @@ namespace WELVAVEX.Contabilidad
                 TCase query_Credito = new TCase(new TField("", ""), new TField("A", "Credito"), "Credito");
                 query_Credito.AddWhen(new TField("A", "Monto"), OperadoresFiltros.MenorIgual, new TValue(0), new TField("", "~Credito", "Credito"));
 
-                TQuery query_plantilla = new TQuery(_Transaccion.Conexion);
-                query_plantilla.Selected(new TField("A", "Empresa"));
-                query_plantilla.Selected(new TValue(pParam.Id, "ID"));
+                TQuery query_planilla = new TQuery(_Transaccion.Conexion);
+                query_planilla.Selected(new TField("A", "Empresa"));
+                query_planilla.Selected(new TValue(pParam.Id, "ID"));
                 // Linea is numbered from 1 within this insert. Ordering by Empresa, which is
                 // constant under the filter, leaves the sequence among rows unspecified. If lines
                 // already exist for this ID, these numbers can collide with them.
-                query_plantilla.Selected(new TField("", "ROW_NUMBER() OVER(ORDER BY A.Empresa ASC)", "Linea"));
-                query_plantilla.Selected(new TField("A", "CtaContable", "Cuenta"));
-                query_plantilla.Selected(query_monto);
+                query_planilla.Selected(new TField("", "ROW_NUMBER() OVER(ORDER BY A.Empresa ASC)", "Linea"));
+                query_planilla.Selected(new TField("A", "CtaContable", "Cuenta"));
+                query_planilla.Selected(query_monto);
                 // Documento is cut to 250 characters and Descripcion to 50, so the SELECT yields
                 // values that fit the target columns.
-                query_plantilla.Selected(new TSubString(new TField("A", "Documento"), 0, 250, "Documento"));
-                query_plantilla.Selected(query_Credito);
-                query_plantilla.Selected(new TField("", "GetDate()", "fecha"));
-                query_plantilla.Selected(new TSubString(new TField("A", "Descripcion"), 0, 50, "Descripcion"));
-                query_plantilla.Selected(new TField("A", "Centro_Costo"));
-                query_plantilla.Selected(new TValue(0, "TipoDoc"));
-                query_plantilla.From(new TFrom("Pl_AsientoDeta", "A"));
-                query_plantilla.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
-                query_plantilla.Where(new TField("A", "TipoPlanilla"), OperadoresFiltros.Igual, new TValue(pParam.TipoPlanilla));
-                query_plantilla.Where(new TField("A", "NumNomina"), OperadoresFiltros.Igual, new TValue(pParam.NumNomina));
-                query_plantilla.Where(new TField("A", "Mes"), OperadoresFiltros.Igual, new TValue(pParam.Mes));
-                query_plantilla.Where(new TField("A", "Ano"), OperadoresFiltros.Igual, new TValue(pParam.Anno));
+                query_planilla.Selected(new TSubString(new TField("A", "Documento"), 0, 250, "Documento"));
+                query_planilla.Selected(query_Credito);
+                query_planilla.Selected(new TField("", "GetDate()", "fecha"));
+                query_planilla.Selected(new TSubString(new TField("A", "Descripcion"), 0, 50, "Descripcion"));
+                query_planilla.Selected(new TField("A", "Centro_Costo"));
+                query_planilla.Selected(new TValue(0, "TipoDoc"));
+                query_planilla.From(new TFrom("Pl_AsientoDeta", "A"));
+                query_planilla.Where(new TField("A", "Empresa"), OperadoresFiltros.Igual, new TValue(pParam.Empresa));
+                query_planilla.Where(new TField("A", "TipoPlanilla"), OperadoresFiltros.Igual, new TValue(pParam.TipoPlanilla));
+                query_planilla.Where(new TField("A", "NumNomina"), OperadoresFiltros.Igual, new TValue(pParam.NumNomina));
+                query_planilla.Where(new TField("A", "Mes"), OperadoresFiltros.Igual, new TValue(pParam.Mes));
+                query_planilla.Where(new TField("A", "Ano"), OperadoresFiltros.Igual, new TValue(pParam.Anno));
                 // Zero amounts are excluded. As a result, the "<= 0" branches above act only on
                 // negative amounts.
-                query_plantilla.Where(new TField("A", "Monto"), OperadoresFiltros.Diferente, new TValue(0));
+                query_planilla.Where(new TField("A", "Monto"), OperadoresFiltros.Diferente, new TValue(0));
 
                 TInsert queryDetalle = new TInsert(_Transaccion.Conexion);
                 queryDetalle.Table = "Detalle_Interfaz_Auxiliares";
@@ -257,15 +257,15 @@ namespace WELVAVEX.Contabilidad
                 queryDetalle.Into("documento", new TField("A", "Descripcion"));
                 queryDetalle.Into("Centro_Costo", new TField("A", "Centro_Costo"));
                 queryDetalle.Into("TipoDoc", new TField("A", "TipoDoc"));
-                queryDetalle.From(new TFrom(query_plantilla, "A"));
+                queryDetalle.From(new TFrom(query_planilla, "A"));
 
                 if (!queryDetalle.Execute())
                 {
                     WELVAVEX.Mensajes.Metodos.Save_Msg(this, queryDetalle.MSG_Error, "GuardarMasivo");
                     MsgError = queryDetalle.MSG_Error;
-                    SW_Error = false;
+                    vRetorno = false;
                 }
-                return SW_Error;
+                return vRetorno;
             }
             catch (Exception e)
             {
@@ -364,9 +364,9 @@ namespace WELVAVEX.Contabilidad
         private void Record_Load_List()
         {
             ColsList = new List<TRegDetalleInterfazAuxiliares>();
-            foreach (DataRow tds in _Data.Tables[0].Rows)
+            foreach (DataRow Item in _Data.Tables[0].Rows)
             {
-                var vDatoD = Record_Col(tds);
+                var vDatoD = Record_Col(Item);
                 ColsList.Add(vDatoD);
             }
         }

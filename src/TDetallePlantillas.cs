@@ -81,7 +81,7 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                bool SW_Error = true;
+                bool vRetorno = true;
                 TInsert query = new TInsert(_Transaccion.Conexion);
                 query.Table = "Detalle_Plantillas";
                 query.Into("Plantilla", new TValue(Cols.Plantilla));
@@ -100,9 +100,9 @@ namespace WELVAVEX.Contabilidad
                 {
                     WELVAVEX.Mensajes.Metodos.Save_Msg(this, query.MSG_Error, "Guardar");
                     MsgError = query.MSG_Error;
-                    SW_Error = false;
+                    vRetorno = false;
                 }
-                return SW_Error;
+                return vRetorno;
             }
             catch (Exception e)
             {
@@ -121,7 +121,7 @@ namespace WELVAVEX.Contabilidad
             try
             {
 
-                bool SW_Error = true;
+                bool vRetorno = true;
                 TDelete query = new TDelete(_Transaccion.Conexion);
                 query.Table = "Detalle_Plantillas";
                 query.Where(new TField("Plantilla"), OperadoresFiltros.Igual, new TValue(Cols.Plantilla));
@@ -131,9 +131,9 @@ namespace WELVAVEX.Contabilidad
                 {
                     WELVAVEX.Mensajes.Metodos.Save_Msg(this, query.MSG_Error, "Eliminar");
                     MsgError = query.MSG_Error;
-                    SW_Error = false;
+                    vRetorno = false;
                 }
-                return SW_Error;
+                return vRetorno;
             }
             catch (Exception e)
             {

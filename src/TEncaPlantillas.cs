@@ -44,8 +44,8 @@ namespace WELVAVEX.Contabilidad
         {
             try
             {
-                TContabilidad ContactPersonManager = new TContabilidad(_Transaccion.Conexion);
-                ContactPersonManager.Cols.Nombre = TContabilidad.ncPlantilla;
+                TContabilidad Cont = new TContabilidad(_Transaccion.Conexion);
+                Cont.Cols.Nombre = TContabilidad.ncPlantilla;
                 bool Retorno = true;
 
                 TInsert oData = new TInsert(_Transaccion.Conexion);
@@ -54,7 +54,7 @@ namespace WELVAVEX.Contabilidad
                 // Each call to the counter takes the next number for "PLANTILLAS" before the
                 // insert runs. If the insert then fails, that number is still consumed, and
                 // Cols.ID keeps it.
-                Cols.ID = ContactPersonManager.ObtenerSiguienteContador();
+                Cols.ID = Cont.ObtenerSiguienteContador();
                 oData.Into("ID", new TValue(Cols.ID));
                 oData.Into("Empresa", new TValue(Cols.Empresa));
                 oData.Into("Tipo", new TValue(Cols.Tipo));

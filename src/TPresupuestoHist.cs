@@ -490,24 +490,24 @@ public class TPresupuestoHist : TManagerTable
             int Result = -1;
 
             //Extrayendo el siguiente consecutivo
-            TStoreProcedure SQLSelect = new (_Transaccion.Conexion);
+            TStoreProcedure SQLProcedure = new (_Transaccion.Conexion);
             // ResultData is set so the procedure returns a table, which is then read from Data.
-            SQLSelect.ResultData = true;
-            SQLSelect.SpName = "PL_Consecutivo";
-            if (SQLSelect.Execute())
+            SQLProcedure.ResultData = true;
+            SQLProcedure.SpName = "PL_Consecutivo";
+            if (SQLProcedure.Execute())
             {
-                SQLSelect.Data.TableName = "Consecutivo";
+                SQLProcedure.Data.TableName = "Consecutivo";
                 // The result table is added to _Data after whatever it already holds, so Tables[0]
                 // is not replaced by this call.
                 if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
-                _Data.Tables.Add(SQLSelect.Data);
+                _Data.Tables.Add(SQLProcedure.Data);
                 // An empty result throws on Rows[0]. The catch block turns that into -1.
-                Result = SQLSelect.Data.Rows[0].Field<int>(0);
+                Result = SQLProcedure.Data.Rows[0].Field<int>(0);
             }
             else
             {
                 // This failure path sets MsgError but does not call Save_Msg.
-                MsgError = SQLSelect.MSG_Error;
+                MsgError = SQLProcedure.MSG_Error;
                 Result = -1;
             }
 

@@ -314,21 +314,21 @@ public class TSAPDimensiones : TManagerTable
             int Result = -1;
 
             //Extrayendo el siguiente consecutivo
-            TStoreProcedure SQLSelect = new (_Transaccion.Conexion);
-            SQLSelect.ResultData = true;
-            SQLSelect.SpName = "PL_Consecutivo";
-            if (SQLSelect.Execute())
+            TStoreProcedure SQLProcedure = new (_Transaccion.Conexion);
+            SQLProcedure.ResultData = true;
+            SQLProcedure.SpName = "PL_Consecutivo";
+            if (SQLProcedure.Execute())
             {
-                SQLSelect.Data.TableName = "Consecutivo";
+                SQLProcedure.Data.TableName = "Consecutivo";
                 // The result table is added after any tables already in _Data.
                 if (_Data.Tables.Contains("Consecutivo")) _Data.Tables.Remove("Consecutivo");
-                _Data.Tables.Add(SQLSelect.Data);
+                _Data.Tables.Add(SQLProcedure.Data);
                 // An empty result throws on Rows[0], and the catch block returns -1.
-                Result = SQLSelect.Data.Rows[0].Field<int>(0);
+                Result = SQLProcedure.Data.Rows[0].Field<int>(0);
             }
             else
             {
-                MsgError = SQLSelect.MSG_Error;
+                MsgError = SQLProcedure.MSG_Error;
                 Result = -1;
             }
 

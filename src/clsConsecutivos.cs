@@ -364,11 +364,10 @@ namespace WELVAVEX.Contabilidad
             ColsList = new List<TRegInterfazAuxiliares>();
             foreach (DataRow row in _Data.Tables[0].Rows)
             {
-                // This loop variable shadows the Cols property. Record_Col still overwrites the
-                // property itself.
+                // Record_Col also overwrites the Cols property with each row.
 
-                TRegInterfazAuxiliares Cols = Record_Col(row);
-                ColsList.Add(Cols);
+                TRegInterfazAuxiliares Registro = Record_Col(row);
+                ColsList.Add(Registro);
             }
         }
 
