@@ -366,8 +366,8 @@ namespace WELVAVEX.Contabilidad
         /// <summary>
         /// Computes the next entry number per company as MAX(ID)+1 over Interfaz_Auxiliares
         /// filtered by Empresa, so numbering restarts at 1 for each company. Example: if company 3
-        /// already has IDs 1..41, the next entry gets 42. Returns -1 when the query fails, and the
-        /// caller does not check for it.
+        /// already has IDs 1..41, the next entry gets 42. Returns -1 when the query fails, and
+        /// InsertAsiento then stops.
         /// </summary>
         private long Next_Identity()
         {

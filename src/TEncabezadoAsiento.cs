@@ -143,7 +143,7 @@ namespace WELVAVEX.Contabilidad
                 Comando.Table = "Encabezado_Asiento";
                 // The new id is drawn from the "ASIENTOS" counter before the insert runs. Cols.id
                 // is overwritten here, but AsientoDup already captured the source id in its Where
-                // on line 122, so that query still selects the original entry.
+                // above, so that query still selects the original entry.
                 Cols.id = Cont.ObtenerSiguienteContador();
                 Comando.Into("id", (Cols.id));
                 Comando.Into("Tipo", new TField("A","Tipo"));
